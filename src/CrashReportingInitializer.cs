@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.CrashLog;
+public class CrashReportingInitializer : MonoBehaviour{
+	void Awake () {
+		CrashReporting.Init(Application.cloudProjectId, Application.version, string.Empty);
+	}
+}

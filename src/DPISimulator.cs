@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static class DPISimulator {
+	public static float DPI {
+		get { return Screen.dpi; }
+	}
+}

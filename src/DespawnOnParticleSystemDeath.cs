@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class DespawnOnParticleSystemDeath : MonoBehaviour
+{
+	private ParticleSystem particleSystem;
+
+	void Awake()
+	{
+		particleSystem = GetComponent<ParticleSystem>();
+	}
+
+	void Update()
+	{
+		if (!particleSystem.IsAlive(false))
+			Pool.Despawn(gameObject);
+	}
+}

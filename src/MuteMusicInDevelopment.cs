@@ -1,0 +1,6 @@
+using DarkTonic.MasterAudio;
+using UnityEngine;
+
+public class MuteMusicInDevelopment : MonoBehaviour
+{
+}
