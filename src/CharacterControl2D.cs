@@ -754,8 +754,8 @@ public class CharacterControl2D : MonoBehaviour
     }
     void OnRespawned()
     {
-        // Only standalone play moves the character back to the older safe position.
-        if (LevelLoader.Mode == LevelLoadMode.Standalone)
+        // Only campaign play moves the character back to the older safe position.
+        if (LevelLoader.Mode == GameMode.Campaign)
             transform.position = lastLastSafePosition; // The player probably died not on stable ground.
         networkTargetPosition = null;
 

@@ -12,6 +12,6 @@ public class DespawnOnParticleSystemDeath : MonoBehaviour
 	void Update()
 	{
 		if (!particleSystem.IsAlive(false))
-			Pool.Despawn(gameObject);
+			NetworkPool.Despawn(gameObject);
 	}
 }

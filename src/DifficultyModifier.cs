@@ -25,8 +25,8 @@ public abstract class DifficultyModifier : MonoBehaviour
     /// </summary>
     protected virtual void Awake()
     {
-        // Outside battle mode nothing is parsed and SetUp never runs.
-        if (LevelLoader.Mode != LevelLoader.LevelMode.Battle)
+        // Outside campaign mode nothing is parsed and SetUp never runs.
+        if (LevelLoader.Mode != GameMode.Campaign)
             return;
 
         string amountString = amount;

@@ -162,7 +162,7 @@ public class DotsRenderer : MonoBehaviour
         // Each dot has a shadow, so there are two quads per dot.
         int quadCount = commonCount * 2;
         int indexCount = quadCount * dotVertexCount;
-        int oldVectorCount = vectors == null ? -1 : vectors.Length;
+        int oldVectorCount = this.vectors == null ? -1 : this.vectors.Length;
 
         // The buffers only grow; fewer dots reuse the larger arrays and fill the spare vertices
         // with zeros.
@@ -170,8 +170,8 @@ public class DotsRenderer : MonoBehaviour
         if (meshTopologyChanged)
         {
             oldVectorCount = indexCount;
-            vectors = new Vector3[oldVectorCount];
-            colors = new Color32[oldVectorCount];
+            this.vectors = new Vector3[oldVectorCount];
+            this.colors = new Color32[oldVectorCount];
         }
         Vector3[] vectors = this.vectors;
         Color32[] colors = this.colors;

@@ -1,5 +1,5 @@
 using System.Linq;
-using IxriDex.TinyTargeter;
+using NeverDontPlay.TinyTargeter;
 using UnityEngine;
 
 public class LogTargeterTargets : MonoBehaviour

@@ -262,9 +262,9 @@ public class Player : MonoBehaviour {
         var health = controlling.GetComponentInParent<Health>();
         var lives = GetComponent<Lives>();
         if (lives != null) {
-            // Lives are linked only in co-op and only for the first slot controlled, which is the
+            // Lives are linked only in campaign and only for the first slot controlled, which is the
             // avatar; other modes drop the Lives component.
-            if (LevelLoader.Mode == GameMode.Coop) {
+            if (LevelLoader.Mode == GameMode.Campaign) {
                 if (health != null)
                     if (Avatar == null)
                         health.LinkTo(lives);

@@ -116,7 +116,7 @@ public class PlayerSlotAssignments : MonoBehaviour
 
         // When spawn indices arrive, controls are resolved without being forced to defaults before
         // the players are spawned.
-        ControlAssignment.ResolveWithServerAssignments(explicitlyToDefaults: playerSpawnPointIndices == null);
+        ControlAssignment.ResolveWithServerAssignments(allowChanges: playerSpawnPointIndices == null);
 
         if (playerSpawnPointIndices != null)
             PlayerSpawner.SpawnAll(playerSpawnPointIndices);
@@ -219,7 +219,7 @@ public class PlayerSlotAssignments : MonoBehaviour
         for (int i = 0; i < 4; i++)
             PlayerSlotAssignments.slotAssignedToUs[i] = PlayerSlotAssignments.slotUsed[i] && PlayerSlotAssignments.slotClient[i] == Network.player;
 
-        ControlAssignment.ResolveWithServerAssignments(explicitlyToDefaults: playerSpawnPointIndices == null);
+        ControlAssignment.ResolveWithServerAssignments(allowChanges: playerSpawnPointIndices == null);
 
         if (playerSpawnPointIndices != null)
             PlayerSpawner.SpawnAll(playerSpawnPointIndices);
@@ -250,7 +250,7 @@ public class PlayerSlotAssignments : MonoBehaviour
             return;
 
         if (this.isServer)
-            ControlAssignment.ResolveWithServerAssignments(explicitlyToDefaults: true);
+            ControlAssignment.ResolveWithServerAssignments(allowChanges: true);
         else
             this.ResetSlotsToDefaults();
     }

@@ -1,0 +1,9 @@
+namespace ControlTypes
+{
+    /// <summary>
+    /// Marks a processor that reads the keyboard and mouse.
+    /// </summary>
+    public interface KeyboardAndMouseProcessor
+    {
+    }
+}

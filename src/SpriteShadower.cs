@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// Casts a shadow of the sprite on this object onto the plane at shadowPlaneZ, away from the scene
+/// light, like PolygonColliderRendererShadowPositioner does for shapes.
+/// </summary>
+public class SpriteShadower : MonoBehaviour
+{
+    public float shadowPlaneZ;
+
+    private Transform sceneLight;
+    private tk2dBaseSprite sprite;
+    private tk2dSprite shadow;
+
+    private void Start()
+    {
+        this.sceneLight = SpriteShadowPositioner.GetSceneLight();
+        this.sprite = this.GetComponent<tk2dBaseSprite>();
+        GameObject shadowObject = new GameObject("Sprite Shadow");
+        shadowObject.transform.parent = this.transform;
+        this.shadow = tk2dSprite.AddComponent(shadowObject, this.sprite.Collection, this.sprite.spriteId);
+    }
+
+    private void LateUpdate()
+    {
+        Vector2 shadowOffset;
+        float shadowScale;
+        SpriteShadowPositioner.GetShadowOffsetAndScale(this.sceneLight, this.transform, this.shadowPlaneZ, out shadowOffset, out shadowScale);
+
+        Vector3 position = this.transform.position;
+        position.x += shadowOffset.x;
+        position.y += shadowOffset.y;
+        // Pushes the shadow slightly behind the sprite in z so that it draws underneath.
+        position.z += 0.03f;
+
+        Transform shadowTransform = this.shadow.transform;
+        shadowTransform.position = position;
+        shadowTransform.localScale = new Vector3(shadowScale, shadowScale, 1);
+
+        this.shadow.scale = this.sprite.scale;
+        // Black, with the sprite's alpha, as DotsRenderer's shadows.
+        this.shadow.color = new Color(0, 0, 0, this.sprite.color.a);
+    }
+}

@@ -1,0 +1,166 @@
+// Stand-in for the engine's Animator: parameters by hash, state infos and the root motion (deltaPosition) that the
+// host sets, and the IK targets scripts set. Each frame it sends OnAnimatorMove and OnAnimatorIK to its object.
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        Dictionary<int, float> floats = new Dictionary<int, float>();
+        Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        Dictionary<int, AnimatorStateInfo> currentStates = new Dictionary<int, AnimatorStateInfo>();
+        Dictionary<int, AnimatorStateInfo> nextStates = new Dictionary<int, AnimatorStateInfo>();
+        Dictionary<AvatarIKGoal, Vector3> ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
+        Dictionary<AvatarIKGoal, float> ikWeights = new Dictionary<AvatarIKGoal, float>();
+
+        [SerializeField] float m_Speed = 1f;
+
+        public float speed
+        {
+            get { return m_Speed; }
+            set { m_Speed = value; }
+        }
+
+        // The root motion of the current frame; set by the host.
+        public Vector3 deltaPosition { get; set; }
+
+        public Vector3 lookAtPosition { get; private set; }
+
+        public float lookAtWeight { get; private set; }
+
+        // The CRC-32 of the name's UTF-8 bytes.
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in Encoding.UTF8.GetBytes(name))
+            {
+                crc ^= b;
+                for (int i = 0; i < 8; i++)
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+            }
+            return (int)~crc;
+        }
+
+        public float GetFloat(int id)
+        {
+            float value;
+            floats.TryGetValue(id, out value);
+            return value;
+        }
+
+        public float GetFloat(string name)
+        {
+            return GetFloat(StringToHash(name));
+        }
+
+        public void SetFloat(int id, float value)
+        {
+            floats[id] = value;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            SetFloat(StringToHash(name), value);
+        }
+
+        public bool GetBool(int id)
+        {
+            bool value;
+            bools.TryGetValue(id, out value);
+            return value;
+        }
+
+        public bool GetBool(string name)
+        {
+            return GetBool(StringToHash(name));
+        }
+
+        public void SetBool(int id, bool value)
+        {
+            bools[id] = value;
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            SetBool(StringToHash(name), value);
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            AnimatorStateInfo info;
+            currentStates.TryGetValue(layerIndex, out info);
+            return info;
+        }
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+        {
+            AnimatorStateInfo info;
+            nextStates.TryGetValue(layerIndex, out info);
+            return info;
+        }
+
+        // Host side: the states a layer is in and is moving to (default: none).
+        public void SetCurrentAnimatorStateInfo(int layerIndex, AnimatorStateInfo info)
+        {
+            currentStates[layerIndex] = info;
+        }
+
+        public void SetNextAnimatorStateInfo(int layerIndex, AnimatorStateInfo info)
+        {
+            nextStates[layerIndex] = info;
+        }
+
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition)
+        {
+            ikPositions[goal] = goalPosition;
+        }
+
+        public Vector3 GetIKPosition(AvatarIKGoal goal)
+        {
+            Vector3 position;
+            ikPositions.TryGetValue(goal, out position);
+            return position;
+        }
+
+        public void SetIKPositionWeight(AvatarIKGoal goal, float value)
+        {
+            ikWeights[goal] = value;
+        }
+
+        public float GetIKPositionWeight(AvatarIKGoal goal)
+        {
+            float weight;
+            ikWeights.TryGetValue(goal, out weight);
+            return weight;
+        }
+
+        public void SetLookAtPosition(Vector3 lookAtPosition)
+        {
+            this.lookAtPosition = lookAtPosition;
+        }
+
+        public void SetLookAtWeight(float weight)
+        {
+            lookAtWeight = weight;
+        }
+
+        // The animator starts afresh, also as a copy made by Instantiate.
+        void Awake()
+        {
+            floats = new Dictionary<int, float>();
+            bools = new Dictionary<int, bool>();
+            currentStates = new Dictionary<int, AnimatorStateInfo>();
+            nextStates = new Dictionary<int, AnimatorStateInfo>();
+            ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
+            ikWeights = new Dictionary<AvatarIKGoal, float>();
+        }
+
+        // The animation update follows the frame's Updates: root motion first, then the IK pass of layer 0.
+        void LateUpdate()
+        {
+            SendMessage("OnAnimatorMove", SendMessageOptions.DontRequireReceiver);
+            SendMessage("OnAnimatorIK", 0, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

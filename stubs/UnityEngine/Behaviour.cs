@@ -1,0 +1,29 @@
+// Stand-in for the engine's Behaviour: a component that can be enabled; enabling sends OnEnable, disabling OnDisable.
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        bool enabledValue = true;
+
+        // A disabled behaviour gets no Start, Update, FixedUpdate or LateUpdate.
+        public bool enabled
+        {
+            get { return enabledValue; }
+            set
+            {
+                if (enabledValue == value)
+                    return;
+                enabledValue = value;
+                if (!value)
+                    EngineLoop.Disable(this);
+                else if (attachedTo.activeInHierarchy && awake)
+                    EngineLoop.Enable(this);
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return enabledValue && attachedTo.activeInHierarchy; }
+        }
+    }
+}

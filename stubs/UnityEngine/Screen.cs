@@ -1,0 +1,12 @@
+// Stand-in for the engine's Screen: a size and resolution the host may set.
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width { get; set; } = 1280;
+
+        public static int height { get; set; } = 720;
+
+        public static float dpi { get; set; } = 96f;
+    }
+}
