@@ -1,0 +1,60 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts as a fresh run of the game would: no objects, and the statics of the game and of the
+// stand-ins back at the values they had before the first test (the engine keeps no state between two runs).
+public abstract class GameTest : IDisposable
+{
+    static readonly List<(FieldInfo field, object value)> initial = new List<(FieldInfo, object)>();
+
+    static GameTest()
+    {
+        foreach (var type in typeof(Player).Assembly.GetTypes().Concat(typeof(EngineLoop).Assembly.GetTypes()))
+        {
+            // A type with a static constructor of its own builds fixed tables there, or needs a loaded scene.
+            if (type.IsGenericTypeDefinition || (type.TypeInitializer != null && !type.Attributes.HasFlag(TypeAttributes.BeforeFieldInit)))
+                continue;
+            RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!field.IsLiteral)
+                    initial.Add((field, field.GetValue(null) is Array array ? array.Clone() : field.GetValue(null)));
+        }
+    }
+
+    // Empty collections are made anew (or emptied where the field is read-only), arrays get their first elements back.
+    protected GameTest()
+    {
+        EngineLoop.Reset();
+        foreach (var (field, value) in initial)
+        {
+            var count = value?.GetType().GetProperty("Count")?.GetValue(value);
+            if (value is Array array)
+            {
+                if (field.IsInitOnly)
+                    Array.Copy(array, (Array)field.GetValue(null), array.Length);
+                else
+                    field.SetValue(null, array.Clone());
+            }
+            else if (Equals(count, 0) && field.IsInitOnly)
+                value.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
+            else if (Equals(count, 0))
+                field.SetValue(null, Activator.CreateInstance(value.GetType()));
+            else if (!field.IsInitOnly)
+                field.SetValue(null, value);
+        }
+        Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory().FullName;
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+    }
+}
