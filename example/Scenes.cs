@@ -9,16 +9,12 @@ using UnityEngine;
 public static class Scenes
 {
     public const string LevelName = "Rooftop";
-    static bool registered;
 
     /// <summary>
     /// Registers the scenes in the order LobbyLoader expects: boot (0), "Lobby" (1), then the rest.
     /// </summary>
     public static void RegisterAll()
     {
-        if (registered)
-            return;
-        registered = true;
         Application.RegisterLevel("Boot", () => New("Lobby Loader", null, typeof(LobbyLoader)));
         Application.RegisterLevel(LevelLoader.LobbySceneName, Lobby);
         Application.RegisterLevel(PermanentSystemLoader.PermanentSystemSceneName, PermanentSystem);

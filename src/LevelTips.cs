@@ -11,20 +11,6 @@ public static class LevelTips
 
     static HashSet<string> shown = new HashSet<string>();
 
-    /// <summary>
-    /// Records that the level's tip is shown; false if it had been shown before.
-    /// </summary>
-    public static bool MarkShown(string level)
-    {
-        if (!shown.Add(level))
-        {
-            return false;
-        }
-
-        DataManager.SaveTips();
-        return true;
-    }
-
     public static void Serialize(BinaryWriter w)
     {
         // The layout is version, count, then the levels. Deserialize reads the same order.

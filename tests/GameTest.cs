@@ -13,7 +13,7 @@ using Xunit;
 // stand-ins back at the values they had before the first test (the engine keeps no state between two runs).
 public abstract class GameTest : IDisposable
 {
-    static readonly List<(FieldInfo field, object value)> initial = new List<(FieldInfo, object)>();
+    static readonly List<(FieldInfo field, object value, bool empty)> initial = new List<(FieldInfo, object, bool)>();
 
     static GameTest()
     {
@@ -25,7 +25,11 @@ public abstract class GameTest : IDisposable
             RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (!field.IsLiteral)
-                    initial.Add((field, field.GetValue(null) is Array array ? array.Clone() : field.GetValue(null)));
+                {
+                    var value = field.GetValue(null);
+                    var empty = Equals(value?.GetType().GetProperty("Count")?.GetValue(value), 0);
+                    initial.Add((field, value is Array array ? array.Clone() : value, empty));
+                }
         }
     }
 
@@ -33,9 +37,8 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         EngineLoop.Reset();
-        foreach (var (field, value) in initial)
+        foreach (var (field, value, empty) in initial)
         {
-            var count = value?.GetType().GetProperty("Count")?.GetValue(value);
             if (value is Array array)
             {
                 if (field.IsInitOnly)
@@ -43,9 +46,9 @@ public abstract class GameTest : IDisposable
                 else
                     field.SetValue(null, array.Clone());
             }
-            else if (Equals(count, 0) && field.IsInitOnly)
+            else if (empty && field.IsInitOnly)
                 value.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
-            else if (Equals(count, 0))
+            else if (empty && value.GetType().GetConstructor(Type.EmptyTypes) != null)
                 field.SetValue(null, Activator.CreateInstance(value.GetType()));
             else if (!field.IsInitOnly)
                 field.SetValue(null, value);
