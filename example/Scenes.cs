@@ -47,7 +47,7 @@ public static class Scenes
     /// <summary>
     /// A button that keyboard and mouse players click through its tk2dUIItem.
     /// </summary>
-    public static Button NewButton(string name, Transform parent, string label)
+    public static Button NewButton(string name, Transform parent, string label = "")
     {
         var go = New(name, parent, typeof(tk2dUIItem), typeof(Button));
         Text("Text", go.transform, label);
@@ -82,7 +82,26 @@ public static class Scenes
         var levels = New("Level Select", null, typeof(NetworkView), typeof(LobbyLevelSelect), typeof(RemoteColorAssignments)).GetComponent<LobbyLevelSelect>();
         levels.campaignLevels = levels.versusLevels = new[] { LevelName };
 
-        var assignment = New("Control Assignment").AddComponent<ControlAssignment>();
+        PlayerScreen(New("Control Assignment"));
+
+        var screen = New("Game Summary", null, typeof(ActivateExclusively), typeof(GameSummary));
+        var summary = screen.GetComponent<GameSummary>();
+        summary.startGameButton = NewButton("Start", screen.transform, "Start Game");
+        summary.levelSelectScreen = screen.GetComponent<ActivateExclusively>();
+        var errorScreen = New("Error", null, typeof(ActivateExclusively), typeof(LobbyError));
+        var error = errorScreen.GetComponent<LobbyError>();
+        error.messageLabel = Text("Message", errorScreen.transform, "The starter edition has the campaign only.");
+        error.okButton = NewButton("OK", errorScreen.transform, "OK");
+        summary.errorScreen = error;
+        errorScreen.SetActive(false);
+    }
+
+    /// <summary>
+    /// The lobby's player screen: ControlAssignment on the given object, with its headings and prototypes.
+    /// </summary>
+    public static ControlAssignment PlayerScreen(GameObject screen)
+    {
+        var assignment = screen.AddComponent<ControlAssignment>();
         var t = assignment.transform;
         assignment.playerHeadings = new tk2dTextMesh[4];
         for (int i = 0; i < 4; i++)
@@ -107,17 +126,7 @@ public static class Scenes
         assignment.instructionsBoth = New("Both", t);
         assignment.instructionsOneController = New("One Controller", t);
         assignment.instructionsOneControllerNetworkGame = New("One Controller Network Game", t);
-
-        var screen = New("Game Summary", null, typeof(ActivateExclusively), typeof(GameSummary));
-        var summary = screen.GetComponent<GameSummary>();
-        summary.startGameButton = NewButton("Start", screen.transform, "Start Game");
-        summary.levelSelectScreen = screen.GetComponent<ActivateExclusively>();
-        var errorScreen = New("Error", null, typeof(ActivateExclusively), typeof(LobbyError));
-        var error = errorScreen.GetComponent<LobbyError>();
-        error.messageLabel = Text("Message", errorScreen.transform, "The starter edition has the campaign only.");
-        error.okButton = NewButton("OK", errorScreen.transform, "OK");
-        summary.errorScreen = error;
-        errorScreen.SetActive(false);
+        return assignment;
     }
 
     public static void PermanentSystem()

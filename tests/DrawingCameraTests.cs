@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 // Drawing (dots and lines with their shadows, stick figures, particles, rotors, ground and sprites), the camera
 // that keeps the players in view, and objects switched off while off screen.

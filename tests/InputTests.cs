@@ -16,7 +16,7 @@ public class InputTests : GameTest
         var prefab = EngineLoop.NewPrefab("Player");
         foreach (var type in new[] { typeof(Player), typeof(CharacterInput), typeof(CarInput), typeof(PassengerInput), typeof(HelicopterInput), typeof(HelicopterGunnerInput), typeof(MenuInput) })
             prefab.AddComponent(type);
-        var spawner = New("Spawn Point", null, typeof(PlayerSpawner)).GetComponent<PlayerSpawner>();
+        var spawner = Scenes.New("Spawn Point", null, typeof(PlayerSpawner)).GetComponent<PlayerSpawner>();
         spawner.playerPrefab = prefab;
         spawner.Spawn(playerIndex);
         var player = UnityEngine.Object.FindObjectsOfType<Player>().Single(p => p.PlayerIndex == playerIndex);
@@ -206,30 +206,30 @@ public class InputTests : GameTest
     // The touch processors and the shared touch controls they show (layout.md); sliders of radius 1 at y = -2.
     static void TouchControls(Transform input)
     {
-        var touch = New("Touch", input, typeof(TouchCharacterInput), typeof(TouchCarInput), typeof(TouchPassengerInput), typeof(TouchHelicopterInput),
+        var touch = Scenes.New("Touch", input, typeof(TouchCharacterInput), typeof(TouchCarInput), typeof(TouchPassengerInput), typeof(TouchHelicopterInput),
             typeof(TouchHelicopterGunnerInput), typeof(TouchMenuInput), typeof(TouchLobbyInput));
         var menu = touch.GetComponent<TouchMenuInput>();
-        menu.pauseButton = NewButton("Pause", touch.transform);
-        menu.menuButton = NewButton("Menu", touch.transform);
-        var controls = New("Shared Touch Controls", input).transform;
+        menu.pauseButton = Scenes.NewButton("Pause", touch.transform);
+        menu.menuButton = Scenes.NewButton("Menu", touch.transform);
+        var controls = Scenes.New("Shared Touch Controls", input).transform;
         foreach (var (part, x, highlights) in new[] { ("Movement", -4f, new[] { "Jump", "Duck" }), ("Aim", 4f, new[] { "Fire" }),
             ("Forwards Backwards", -4f, new string[0]), ("Left Right", 0f, new string[0]) })
         {
-            var t = New(part, controls).transform;
-            New("Slider", t, typeof(Slider)).transform.position = new Vector3(x, -2, 0);
-            var boundary = New("Boundary", t).transform;
+            var t = Scenes.New(part, controls).transform;
+            Scenes.New("Slider", t, typeof(Slider)).transform.position = new Vector3(x, -2, 0);
+            var boundary = Scenes.New("Boundary", t).transform;
             foreach (var highlight in highlights)
             {
-                var pair = New(highlight + " Highlight", boundary).transform;
-                New("Inactive", pair);
-                New("Active", pair);
+                var pair = Scenes.New(highlight + " Highlight", boundary).transform;
+                Scenes.New("Inactive", pair);
+                Scenes.New("Active", pair);
             }
         }
-        var buttons = New("Left Right Buttons", controls).transform;
-        NewButton("Left", buttons);
-        NewButton("Right", buttons);
+        var buttons = Scenes.New("Left Right Buttons", controls).transform;
+        Scenes.NewButton("Left", buttons);
+        Scenes.NewButton("Right", buttons);
         foreach (var name in new[] { "Enter Vehicle", "Exit Vehicle", "Next Weapon" })
-            NewButton(name, controls);
+            Scenes.NewButton(name, controls);
     }
 
     // Fingers 1 and 2 on the movement and aim sliders, at these offsets in slider radii.

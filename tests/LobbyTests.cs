@@ -5,6 +5,7 @@ using System.Reflection;
 using InControl;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 // The lobby (issue 5): device buttons in player columns, buttons and screens, mode, difficulty, colours, level and
 // start, and the networked lobby on the stand-in's single peer as server. The scene helpers here are shared with
@@ -12,29 +13,6 @@ using Xunit;
 public class LobbyTests : GameTest
 {
     static readonly Color DragTargetColor = new Color32(255, 143, 56, 255);
-
-    internal static GameObject New(string name, Transform parent = null, params Type[] types)
-    {
-        var go = new GameObject(name, types);
-        if (parent != null)
-            go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    internal static tk2dTextMesh Text(string name, Transform parent, string text = "")
-    {
-        var mesh = New(name, parent).AddComponent<tk2dTextMesh>();
-        mesh.text = text;
-        return mesh;
-    }
-
-    // A button that the mouse clicks through its tk2dUIItem.
-    internal static Button NewButton(string name, Transform parent, string label = "")
-    {
-        var go = New(name, parent, typeof(tk2dUIItem), typeof(Button));
-        Text("Text", go.transform, label);
-        return go.GetComponent<Button>();
-    }
 
     internal static void Click(Component button)
     {
@@ -126,29 +104,7 @@ public class LobbyTests : GameTest
             camera.transform.position = new Vector3(0, 0, -10);
             New("Lobby Input Manager", null, typeof(LobbyInputManager));
             var t = Screen("Players", true).transform;
-            a = t.gameObject.AddComponent<ControlAssignment>();
-            a.playerHeadings = new tk2dTextMesh[4];
-            for (int i = 0; i < 4; i++)
-            {
-                a.playerHeadings[i] = Text("Player " + (i + 1), t);
-                a.playerHeadings[i].transform.localPosition = new Vector3(i * 4 - 8, 3, 0);
-            }
-            a.playerHeadings[1].color = DragTargetColor;
-            a.deactivatedHeading = Text("Not Playing", t);
-            a.deactivatedHeading.transform.localPosition = new Vector3(8, 3, 0);
-            a.deactivatedHeading.color = Button.UnavailableTextColor;
-            a.offBottomOfScreen = New("Off Bottom Of Screen", t).transform;
-            a.offBottomOfScreen.localPosition = new Vector3(0, -10, 0);
-            var button = New("Input Button", t, typeof(BoxCollider), typeof(SmoothDampTowards), typeof(Draggable));
-            New("Background", button.transform);
-            Text("Text", button.transform).gameObject.AddComponent<TextShadower>();
-            a.prototypeInputButton = button.GetComponent<Draggable>();
-            a.prototypeAssignedElsewhereLabel = Text("Assigned Elsewhere", t, "Online").gameObject;
-            a.instructionsDragAndDrop = New("Drag And Drop", t);
-            a.instructionsLeftAndRight = New("Left And Right", t);
-            a.instructionsBoth = New("Both", t);
-            a.instructionsOneController = New("One Controller", t);
-            a.instructionsOneControllerNetworkGame = New("One Controller Network Game", t);
+            a = Scenes.PlayerScreen(t.gameObject);
             more?.Invoke();
         });
         EngineLoop.Step(8);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 // The game's use of outside code through its stand-ins: shapes filled through Poly2Tri and bordered through
 // ClipperLib, and 2D Toolkit sprites tinted by the game's components.

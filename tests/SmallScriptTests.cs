@@ -6,6 +6,7 @@ using NeverDontPlay.TinyTargeter;
 using UnityEngine;
 using UnityEngine.CrashLog;
 using Xunit;
+using static Scenes;
 
 // Base of the tests of small scripts, outside code and drawing: a fresh run in which no script may log an exception
 // (the engine catches and logs them), with small scene-building helpers.
@@ -21,14 +22,6 @@ public abstract class QuietGameTest : GameTest, IDisposable
         Console.SetError(stderr);
         Dispose();
         Assert.DoesNotContain("Exception", errors.ToString());
-    }
-
-    internal static GameObject New(string name, Transform parent = null, params Type[] components)
-    {
-        var go = new GameObject(name, components);
-        if (parent != null)
-            go.transform.SetParent(parent, false);
-        return go;
     }
 
     // What the scripts write to the console (the engine's log) while action runs.
