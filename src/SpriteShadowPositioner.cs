@@ -38,4 +38,23 @@ public static class SpriteShadowPositioner
         scale = (shadowPlaneZ - light.z) / (position.z - light.z);
         offset = (Vector2)(position - light) * (scale - 1);
     }
+
+    /// <summary>
+    /// Places the shadow object of the transform where the projection puts it, slightly behind
+    /// in z so that it draws underneath, at the projection's scale.
+    /// </summary>
+    public static void PlaceShadow(Transform sceneLight, Transform transform, float shadowPlaneZ, Transform shadow)
+    {
+        Vector2 shadowOffset;
+        float shadowScale;
+        GetShadowOffsetAndScale(sceneLight, transform, shadowPlaneZ, out shadowOffset, out shadowScale);
+
+        Vector3 position = transform.position;
+        position.x += shadowOffset.x;
+        position.y += shadowOffset.y;
+        position.z += 0.03f;
+
+        shadow.position = position;
+        shadow.localScale = new Vector3(shadowScale, shadowScale, 1);
+    }
 }

@@ -23,19 +23,7 @@ public class SpriteShadower : MonoBehaviour
 
     private void LateUpdate()
     {
-        Vector2 shadowOffset;
-        float shadowScale;
-        SpriteShadowPositioner.GetShadowOffsetAndScale(this.sceneLight, this.transform, this.shadowPlaneZ, out shadowOffset, out shadowScale);
-
-        Vector3 position = this.transform.position;
-        position.x += shadowOffset.x;
-        position.y += shadowOffset.y;
-        // Pushes the shadow slightly behind the sprite in z so that it draws underneath.
-        position.z += 0.03f;
-
-        Transform shadowTransform = this.shadow.transform;
-        shadowTransform.position = position;
-        shadowTransform.localScale = new Vector3(shadowScale, shadowScale, 1);
+        SpriteShadowPositioner.PlaceShadow(this.sceneLight, this.transform, this.shadowPlaneZ, this.shadow.transform);
 
         this.shadow.scale = this.sprite.scale;
         // Black, with the sprite's alpha, as DotsRenderer's shadows.

@@ -31,19 +31,7 @@ public class TextShadower : MonoBehaviour
 
     private void LateUpdate()
     {
-        Vector2 shadowOffset;
-        float shadowScale;
-        SpriteShadowPositioner.GetShadowOffsetAndScale(this.sceneLight, this.transform, this.shadowPlaneZ, out shadowOffset, out shadowScale);
-
-        Vector3 position = this.transform.position;
-        position.x += shadowOffset.x;
-        position.y += shadowOffset.y;
-        // Pushes the shadow slightly behind the text in z so that it draws underneath.
-        position.z += 0.03f;
-
-        Transform shadowTransform = this.shadow.transform;
-        shadowTransform.position = position;
-        shadowTransform.localScale = new Vector3(shadowScale, shadowScale, 1);
+        SpriteShadowPositioner.PlaceShadow(this.sceneLight, this.transform, this.shadowPlaneZ, this.shadow.transform);
 
         if (this.shadow.text != this.textMesh.text)
             this.shadow.text = this.textMesh.text;
