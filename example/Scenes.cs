@@ -133,7 +133,7 @@ public static class Scenes
     {
         var root = New(PermanentSystemLoader.PermanentSystemSceneName, null, typeof(DontDestroyOnLoad), typeof(NetworkView), typeof(LevelLoader),
             typeof(PlayerSlotAssignments), typeof(ClientDisconnection), typeof(InControlManager), typeof(MouseCursorManager)).transform;
-        New("UI Camera", root, typeof(Camera));
+        New("UI Camera", root, typeof(Camera)).transform.position = new Vector3(0, 0, -10);
         var input = New("Input", root).transform;
         var prompt = New("Enter Vehicle", New("Offset", New("Non-Touch Control Prompts", input).transform).transform, typeof(ControlPrompt)).transform;
         New("KeyboardAndMouseProcessor", prompt);

@@ -52,35 +52,15 @@ public class LobbyTests : GameTest
         return go;
     }
 
-    // The permanent system as layout.md lays it out (no player info: the players' avatars are not made here).
+    // The start's permanent system; touch adds the test's touch controls under its "Input".
     internal static Transform PermanentSystem(Action<Transform> touch = null)
     {
-        // GameTest empties only the static lists that are empty when it looks, so earlier tests' devices stay attached.
-        foreach (var device in InputManager.Devices.ToArray())
-            InputManager.DetachDevice(device);
         Transform root = null;
         EngineLoop.Build(() =>
         {
-            root = New("Permanent System", null, typeof(DontDestroyOnLoad), typeof(NetworkView), typeof(LevelLoader), typeof(PlayerSlotAssignments),
-                typeof(ClientDisconnection), typeof(InControlManager), typeof(MouseCursorManager)).transform;
-            New("UI Camera", root, typeof(Camera)).transform.position = new Vector3(0, 0, -10);
-            var input = New("Input", root).transform;
-            var prompt = New("Enter Vehicle", New("Offset", New("Non-Touch Control Prompts", input).transform).transform, typeof(ControlPrompt)).transform;
-            New("KeyboardAndMouseProcessor", prompt);
-            New("XboxishGamepadProcessor", prompt);
-            New("Keyboard And Mouse", input, typeof(KeyboardAndMouseCharacterInput), typeof(KeyboardAndMouseCarInput), typeof(KeyboardAndMousePassengerInput),
-                typeof(KeyboardAndMouseHelicopterInput), typeof(KeyboardAndMouseHelicopterGunnerInput), typeof(KeyboardAndMouseMenuInput), typeof(KeyboardAndMouseLobbyInput));
-            New("Gamepads", input, typeof(XboxishGamepadCharacterInput), typeof(XboxishGamepadCarInput), typeof(XboxishGamepadPassengerInput),
-                typeof(XboxishGamepadHelicopterInput), typeof(XboxishGamepadHelicopterGunnerInput), typeof(XboxishGamepadMenuInput), typeof(XboxishGamepadLobbyInput),
-                typeof(MultipleInstanceRoleInputSpawner));
-            touch?.Invoke(input);
-            var info = New("Player Info", root).transform;
-            for (int i = 1; i <= 4; i++)
-                New("Player " + i, info).SetActive(false);
-            var ui = New("In-Game UI", root, typeof(InGameMenuHandler));
-            var menu = New("Menu", ui.transform, typeof(Pause));
-            menu.SetActive(false);
-            ui.GetComponent<InGameMenuHandler>().menu = menu;
+            Scenes.PermanentSystem();
+            root = GameObject.Find("/" + PermanentSystemLoader.PermanentSystemSceneName).transform;
+            touch?.Invoke(root.Find("Input"));
         });
         // The gamepad table is made once a process (XboxishGamepad's static constructor) and keeps its pads' edge
         // state and last frame; a fresh run starts them clean.
