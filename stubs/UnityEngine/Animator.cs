@@ -1,5 +1,5 @@
 // Stand-in for the engine's Animator: parameters by hash, state infos and the root motion (deltaPosition) that the
-// host sets, and the IK targets scripts set. Each frame it sends OnAnimatorMove and OnAnimatorIK to its object.
+// host sets, and the IK targets scripts set. Each frame's animation step sends OnAnimatorMove and OnAnimatorIK to its object.
 using System.Collections.Generic;
 using System.Text;
 
@@ -156,8 +156,9 @@ namespace UnityEngine
             ikWeights = new Dictionary<AvatarIKGoal, float>();
         }
 
-        // The animation update follows the frame's Updates: root motion first, then the IK pass of layer 0.
-        void LateUpdate()
+        // The animation step (EngineLoop, after Update and the coroutines, before LateUpdate): root motion first,
+        // then the IK pass of layer 0.
+        internal void Animate()
         {
             SendMessage("OnAnimatorMove", SendMessageOptions.DontRequireReceiver);
             SendMessage("OnAnimatorIK", 0, SendMessageOptions.DontRequireReceiver);

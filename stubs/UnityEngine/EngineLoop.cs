@@ -22,8 +22,9 @@ namespace UnityEngine
         // The length of one host frame in seconds (unscaled).
         public static float FrameTime { get; set; } = 1f / 60f;
 
-        // One frame: fixed steps (FixedUpdate, then 2D physics) while fixed time lags behind, Start where due,
-        // Update, coroutines, LateUpdate, then the destroys and scene loads left for the end of the frame.
+        // One frame: fixed steps (FixedUpdate, then 2D physics) while fixed time lags behind, Start where due, the
+        // mouse events, Update, coroutines, the animation step, LateUpdate, OnGUI, then the destroys and scene loads
+        // left for the end of the frame.
         public static void Step()
         {
             inFrame = true;
@@ -36,11 +37,16 @@ namespace UnityEngine
                 Physics2D.Step(Time.fixedDeltaTime);
             }
             RunStarts();
+            MouseEvents.Send();
             Dispatch("Update");
             foreach (var coroutine in coroutines.ToArray())
                 if (coroutine.Ready)
                     coroutine.Advance();
+            foreach (var component in Running())
+                if (component.onEnabled && component is Animator animator)
+                    animator.Animate();
             Dispatch("LateUpdate");
+            Dispatch("OnGUI");
             for (int i = 0; i < destroyQueue.Count;)
             {
                 var (obj, time) = destroyQueue[i];
@@ -82,6 +88,7 @@ namespace UnityEngine
             inFrame = false;
             Time.Reset();
             Input.Reset();
+            MouseEvents.Reset();
             Application.Reset();
         }
 
@@ -153,9 +160,15 @@ namespace UnityEngine
 
         static void Dispatch(string message)
         {
-            foreach (var component in objects.SelectMany(o => o.components).Where(c => c.started).ToArray())
+            foreach (var component in Running())
                 if (component.onEnabled)
                     Send(component, message);
+        }
+
+        // The components that have started, as they stand now.
+        static Component[] Running()
+        {
+            return objects.SelectMany(o => o.components).Where(c => c.started).ToArray();
         }
 
         static void RunStarts()

@@ -55,8 +55,9 @@ namespace UnityEngine
         {
             if (peerType == NetworkPeerType.Disconnected)
                 return;
-            peerType = NetworkPeerType.Disconnected;
+            // The message comes while the peer is still what it was.
             EngineLoop.SendToAll("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
+            peerType = NetworkPeerType.Disconnected;
         }
 
         public static NetworkViewID AllocateViewID()

@@ -49,7 +49,8 @@ namespace UnityEngine
             get { return particles.Length; }
         }
 
-        void Awake()
+        // A play-on-awake system starts again each time its object is enabled.
+        void OnEnable()
         {
             if (playOnAwake)
                 Play();
