@@ -312,10 +312,11 @@ public class PlayerSlotAssignments : MonoBehaviour
             if (LevelLoader.Mode != GameMode.Campaign || spawnPointsParent.GetComponent<RandomizeSpawnPoints>())
                 spawnPointIndices = Utility.Shuffle(spawnPointIndices);
 
-            // At most four points are taken. If there are fewer than the active slots, Current
-            // stays on the last point after MoveNext fails, so some players share it.
+            // At most four points are taken. Only a successful MoveNext changes spawnPointIndex, so if
+            // there are fewer points than active slots, it stays on the last point and some players share it.
             IEnumerator<int> spawnPointIndexEnumerator = spawnPointIndices.Take(4).GetEnumerator();
             spawnPointIndexEnumerator.MoveNext();
+            int spawnPointIndex = spawnPointIndexEnumerator.Current;
 
             playerSpawnPointIndices = new int[4];
 
@@ -326,8 +327,9 @@ public class PlayerSlotAssignments : MonoBehaviour
                 {
                     // Active slots take consecutive points in slot order; for example, with slots
                     // 0 and 2 active and shuffled points 3,1,0,2, the result is 3,-1,1,-1.
-                    playerSpawnPointIndices[i] = spawnPointIndexEnumerator.Current;
-                    spawnPointIndexEnumerator.MoveNext();
+                    playerSpawnPointIndices[i] = spawnPointIndex;
+                    if (spawnPointIndexEnumerator.MoveNext())
+                        spawnPointIndex = spawnPointIndexEnumerator.Current;
                 }
                 // Not assigned, do not spawn.
                 else

@@ -118,6 +118,7 @@ public class LevelTests : GameTest
 
     [Theory]
     [InlineData(GameMode.Campaign, 3, "0,0,0", "0,1,2", "0,4,8")]
+    [InlineData(GameMode.Campaign, 1, "0,0,0", "0,1,2", "0,0,0")]
     [InlineData(GameMode.Versus, 4, "0,1,2", "0,1,2", null)]
     [InlineData(GameMode.TeamVersus, 4, "0,1,0", "0,2,1", null)]
     public void PlayersSpawnWithTheirTeamsInputsAndPanels(GameMode mode, int spawnPoints, string teams, string panels, string xs)
@@ -128,7 +129,7 @@ public class LevelTests : GameTest
         Assert.Equal(new[] { 0, 1, 2 }, players.Select(p => p.PlayerIndex));
         Assert.Equal(teams, string.Join(",", players.Select(p => p.TeamIndex)));
         var avatarXs = players.Select(p => Mathf.Round(p.Avatar.transform.position.x)).ToArray();
-        // The campaign keeps the points' order; versus shuffles them.
+        // The campaign keeps the points' order (players beyond the points share the last); versus shuffles them.
         if (xs != null)
             Assert.Equal(xs, string.Join(",", avatarXs));
         else
