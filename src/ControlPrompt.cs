@@ -1,28 +1,29 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// A prompt with one child per control type, named after the control type's interface (e.g.
-/// "KeyboardAndMouseProcessor"). The child of the type passed to SetUsed is shown for that frame;
-/// with no call, every child is hidden.
+/// "KeyboardAndMouseProcessor"). The child of each type passed to SetUsed in a frame is shown for
+/// that frame; with no call, every child is hidden.
 /// </summary>
 public class ControlPrompt : MonoBehaviour
 {
-    Type usedControlType;
+    readonly HashSet<string> usedControlTypeNames = new HashSet<string>();
 
     public void SetUsed(Type controlType)
     {
-        usedControlType = controlType;
+        usedControlTypeNames.Add(controlType.Name);
     }
 
     void LateUpdate()
     {
         foreach (Transform child in transform)
         {
-            bool show = usedControlType != null && child.name == usedControlType.Name;
+            bool show = usedControlTypeNames.Contains(child.name);
             if (child.gameObject.activeSelf != show)
                 child.gameObject.SetActive(show);
         }
-        usedControlType = null;
+        usedControlTypeNames.Clear();
     }
 }

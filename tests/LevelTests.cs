@@ -322,6 +322,21 @@ public class LevelTests : GameTest
         Assert.Equal(new[] { "Crate " + active + "(Clone)" }, Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("Crate")).Select(t => t.name));
     }
 
+    // With a vehicle in reach of a keyboard player and a gamepad player, the enter-vehicle prompt shows both hints;
+    // once the keyboard player has taken it, neither.
+    [Fact]
+    public void TheEnterVehiclePromptShowsTheHintOfEachControlTypeInUse()
+    {
+        Play(pads: 1, extra: () => Scenes.New("Car", null, typeof(NetworkView), typeof(ControlSlot)).transform.position = new Vector3(3, 1, 0));
+        EngineLoop.Step(2);
+        var prompt = Info("Input/Non-Touch Control Prompts/Offset/Enter Vehicle").transform;
+        Assert.Equal(new[] { true, true }, prompt.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+
+        Input.SetKey("e", true);
+        EngineLoop.Step(3);
+        Assert.Equal(new[] { false, false }, prompt.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+    }
+
     // A client that loses the server in a level goes back to the lobby; in the lobby nothing happens.
     [Theory]
     [InlineData(true)]
