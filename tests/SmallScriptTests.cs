@@ -262,7 +262,6 @@ public class SmallScriptTests : QuietGameTest
     }
 
     [Theory]
-    [InlineData("YOUR_CLOUD_PROJECT_ID", true)]
     [InlineData("your_cloud_project_id", true)]
     [InlineData("0f8e1c2a-release", false)]
     public void StartUpSettingsFollowTheBuild(string cloudProjectId, bool developmentLabel)

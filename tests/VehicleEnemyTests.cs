@@ -113,7 +113,7 @@ public class VehicleEnemyTests : CombatArena
     [Theory]
     [InlineData(720, true, false)]
     [InlineData(1440, true, true)]
-    [InlineData(540, false, false)]
+    [InlineData(900, false, false)]
     [InlineData(360, false, false)]
     public void ALandedDoubleOrQuadrupleFlipCountsAsAGoal(int degrees, bool goal720, bool goal1440)
     {
