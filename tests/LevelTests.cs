@@ -118,6 +118,7 @@ public class LevelTests : GameTest
 
     [Theory]
     [InlineData(GameMode.Campaign, 3, "0,0,0", "0,1,2", "0,4,8")]
+    [InlineData(GameMode.Campaign, 1, "0,0,0", "0,1,2", "0,0,0")]
     [InlineData(GameMode.Versus, 4, "0,1,2", "0,1,2", null)]
     [InlineData(GameMode.TeamVersus, 4, "0,1,0", "0,2,1", null)]
     public void PlayersSpawnWithTheirTeamsInputsAndPanels(GameMode mode, int spawnPoints, string teams, string panels, string xs)
@@ -128,7 +129,7 @@ public class LevelTests : GameTest
         Assert.Equal(new[] { 0, 1, 2 }, players.Select(p => p.PlayerIndex));
         Assert.Equal(teams, string.Join(",", players.Select(p => p.TeamIndex)));
         var avatarXs = players.Select(p => Mathf.Round(p.Avatar.transform.position.x)).ToArray();
-        // The campaign keeps the points' order; versus shuffles them.
+        // The campaign keeps the points' order (players beyond the points share the last); versus shuffles them.
         if (xs != null)
             Assert.Equal(xs, string.Join(",", avatarXs));
         else
@@ -319,6 +320,21 @@ public class LevelTests : GameTest
         var activator = GameObject.Find("Activator").transform;
         Assert.Equal(new[] { active }, activator.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
         Assert.Equal(new[] { "Crate " + active + "(Clone)" }, Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("Crate")).Select(t => t.name));
+    }
+
+    // With a vehicle in reach of a keyboard player and a gamepad player, the enter-vehicle prompt shows both hints;
+    // once the keyboard player has taken it, neither.
+    [Fact]
+    public void TheEnterVehiclePromptShowsTheHintOfEachControlTypeInUse()
+    {
+        Play(pads: 1, extra: () => Scenes.New("Car", null, typeof(NetworkView), typeof(ControlSlot)).transform.position = new Vector3(3, 1, 0));
+        EngineLoop.Step(2);
+        var prompt = Info("Input/Non-Touch Control Prompts/Offset/Enter Vehicle").transform;
+        Assert.Equal(new[] { true, true }, prompt.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+
+        Input.SetKey("e", true);
+        EngineLoop.Step(3);
+        Assert.Equal(new[] { false, false }, prompt.Cast<Transform>().Select(t => t.gameObject.activeSelf));
     }
 
     // A client that loses the server in a level goes back to the lobby; in the lobby nothing happens.
