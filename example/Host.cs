@@ -19,7 +19,7 @@ public static class Host
     /// </summary>
     public const float DuckingHeightFraction = 0.5f;
     const float ContactDistance = 0.01f;
-    static Dictionary<(Rigidbody2D, Object), Collision2D> touching = new Dictionary<(Rigidbody2D, Object), Collision2D>();
+    static Dictionary<(Collider2D, Collider2D), Collision2D> touching = new Dictionary<(Collider2D, Collider2D), Collision2D>();
     static HashSet<(Collider2D, Collider2D)> overlapping = new HashSet<(Collider2D, Collider2D)>();
 
     public static void Step()
@@ -55,15 +55,16 @@ public static class Host
     /// <summary>
     /// Pushes each dynamic body out of the static colliders it overlaps and stops its motion into
     /// them; finds the overlaps of colliders on two bodies (one of them dynamic) and of triggers
-    /// with colliders (one of the two on a body). Then sends OnCollisionEnter2D, OnCollisionStay2D
-    /// or OnCollisionExit2D to the bodies, and OnTriggerEnter2D, OnTriggerStay2D or
-    /// OnTriggerExit2D to both colliders' objects and their bodies'. Box bounds stand for the shapes.
+    /// with colliders (one of the two on a body). Then sends, for each pair of colliders,
+    /// OnCollisionEnter2D, OnCollisionStay2D or OnCollisionExit2D to the bodies, and
+    /// OnTriggerEnter2D, OnTriggerStay2D or OnTriggerExit2D to both colliders' objects and their
+    /// bodies'. Box bounds stand for the shapes.
     /// </summary>
     static void Contacts()
     {
         var colliders = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToArray();
         var statics = colliders.Where(c => !c.isTrigger && c.attachedRigidbody == null).ToArray();
-        var now = new Dictionary<(Rigidbody2D, Object), Collision2D>();
+        var now = new Dictionary<(Collider2D, Collider2D), Collision2D>();
         foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
         {
             if (body.isKinematic)
@@ -85,7 +86,7 @@ public static class Host
                     float into = Vector2.Dot(body.velocity, normal);
                     if (into < 0)
                         body.velocity -= normal * into;
-                    AddContact(now, body, other, other, own, normal, body.velocity);
+                    AddContact(now, own, other, normal, body.velocity);
                 }
             }
         }
@@ -108,17 +109,18 @@ public static class Host
                 {
                     // Each normal points toward its receiver, along the axis of least overlap.
                     Vector2 normal = y < x ? new Vector2(0, Mathf.Sign(boundsA.center.y - boundsB.center.y)) : new Vector2(Mathf.Sign(boundsA.center.x - boundsB.center.x), 0);
-                    AddContact(now, bodyA, bodyB, b, a, normal, bodyA.velocity - bodyB.velocity);
-                    AddContact(now, bodyB, bodyA, a, b, -normal, bodyB.velocity - bodyA.velocity);
+                    AddContact(now, a, b, normal, bodyA.velocity - bodyB.velocity);
+                    AddContact(now, b, a, -normal, bodyB.velocity - bodyA.velocity);
                 }
             }
         }
 
         foreach (var contact in now)
-            contact.Key.Item1.SendMessage(touching.ContainsKey(contact.Key) ? "OnCollisionStay2D" : "OnCollisionEnter2D", contact.Value, SendMessageOptions.DontRequireReceiver);
-        foreach (var contact in touching)
-            if (contact.Key.Item1 != null && !now.ContainsKey(contact.Key))
-                contact.Key.Item1.SendMessage("OnCollisionExit2D", new Collision2D(contact.Value.collider, new ContactPoint2D[0]), SendMessageOptions.DontRequireReceiver);
+            contact.Key.Item1.attachedRigidbody.SendMessage(touching.ContainsKey(contact.Key) ? "OnCollisionStay2D" : "OnCollisionEnter2D", contact.Value,
+                SendMessageOptions.DontRequireReceiver);
+        foreach (var contact in touching.Keys)
+            if (contact.Item1 != null && contact.Item1.attachedRigidbody != null && !now.ContainsKey(contact))
+                contact.Item1.attachedRigidbody.SendMessage("OnCollisionExit2D", new Collision2D(contact.Item2, new ContactPoint2D[0]), SendMessageOptions.DontRequireReceiver);
         touching = now;
 
         foreach (var (a, b) in triggers)
@@ -137,13 +139,11 @@ public static class Host
         return x > -ContactDistance && y > -ContactDistance;
     }
 
-    // One contact of the receiver's collision with other (a static collider or a body) this step.
-    static void AddContact(Dictionary<(Rigidbody2D, Object), Collision2D> now, Rigidbody2D receiver, Object other, Collider2D otherCollider,
-        Collider2D ownCollider, Vector2 normal, Vector2 relativeVelocity)
+    // The collision of own's body with other this step, as own sees it.
+    static void AddContact(Dictionary<(Collider2D, Collider2D), Collision2D> now, Collider2D own, Collider2D other, Vector2 normal, Vector2 relativeVelocity)
     {
-        var contact = new ContactPoint2D(otherCollider.bounds.ClosestPoint(ownCollider.bounds.center), normal, otherCollider, ownCollider);
-        now.TryGetValue((receiver, other), out var collision);
-        now[(receiver, other)] = new Collision2D(otherCollider, (collision?.contacts ?? new ContactPoint2D[0]).Append(contact).ToArray(), relativeVelocity);
+        var contact = new ContactPoint2D(other.bounds.ClosestPoint(own.bounds.center), normal, other, own);
+        now[(own, other)] = new Collision2D(other, new[] { contact }, relativeVelocity);
     }
 
     static void Trigger(Collider2D a, Collider2D b, string message)
