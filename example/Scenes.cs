@@ -3,8 +3,8 @@ using InControl;
 using UnityEngine;
 
 /// <summary>
-/// The scenes a player runs through, built of the game's own components as the scenes hold them
-/// (see /work/coord/layout.md): the boot scene, the lobby, the permanent system and one level.
+/// The scenes a player runs through, built of the game's own components as the scenes hold them:
+/// the boot scene, the lobby, the permanent system and one level.
 /// </summary>
 public static class Scenes
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Scenes for the combat, vehicle and enemy tests, laid out as /work/coord/layout.md and combat-layout.md say.
+// Scenes for the combat, vehicle and enemy tests.
 // The stand-in has no collision response, so gravity is off unless a test needs it: characters stay where put.
 // Script errors are logged to standard error, which is caught here so that a test can check that none came.
 public abstract class CombatArena : GameTest, IDisposable
@@ -187,7 +187,7 @@ public abstract class CombatArena : GameTest, IDisposable
         return shot;
     }
 
-    // An enemy as combat-layout.md lays it out; its "AI" child steers it and fires at the nearest player.
+    // An enemy; its "AI" child steers it and fires at the nearest player.
     protected static GameObject Enemy(params string[] weapons)
     {
         var enemy = Character("Enemy", weapons);

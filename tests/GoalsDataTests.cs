@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static LevelTests;
 
-// Issue 9: goals done per player, their display and prompt, and the data saved to and loaded from files.
+// Goals done per player, their display and prompt, and the data saved to and loaded from files.
 public class GoalsDataTests : GameTest
 {
     static string SavedFile(string name)

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static LobbyTests;
 
-// Issue 4: every role reads its player's devices through RoleInput, which picks each frame the processor to use among
+// Every role reads its player's devices through RoleInput, which picks each frame the processor to use among
 // those PlayerSpawner hands it from the permanent system for the player's control types.
 public class InputTests : GameTest
 {
@@ -203,7 +203,7 @@ public class InputTests : GameTest
         Assert.Equal((typeof(KeyboardAndMouseCharacterInput), 0f), (character.GetCurrentProcessorType(), character.Movement));
     }
 
-    // The touch processors and the shared touch controls they show (layout.md); sliders of radius 1 at y = -2.
+    // The touch processors and the shared touch controls they show; sliders of radius 1 at y = -2.
     static void TouchControls(Transform input)
     {
         var touch = Scenes.New("Touch", input, typeof(TouchCharacterInput), typeof(TouchCarInput), typeof(TouchPassengerInput), typeof(TouchHelicopterInput),

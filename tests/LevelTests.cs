@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 6: a level is loaded, its players spawned with their HUD, the difficulty applied, and the level ends.
+// A level is loaded, its players spawned with their HUD, the difficulty applied, and the level ends.
 public class LevelTests : GameTest
 {
     internal const string Level = Scenes.LevelName;

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Scenes;
 
-// The lobby (issue 5): device buttons in player columns, buttons and screens, mode, difficulty, colours, level and
+// The lobby: device buttons in player columns, buttons and screens, mode, difficulty, colours, level and
 // start, and the networked lobby on the stand-in's single peer as server. The scene helpers here are shared with
 // InputTests.
 public class LobbyTests : GameTest
