@@ -143,6 +143,37 @@ public static class Scenes
         New("Gamepads", input, typeof(XboxishGamepadCharacterInput), typeof(XboxishGamepadCarInput), typeof(XboxishGamepadPassengerInput),
             typeof(XboxishGamepadHelicopterInput), typeof(XboxishGamepadHelicopterGunnerInput), typeof(XboxishGamepadMenuInput), typeof(XboxishGamepadLobbyInput),
             typeof(MultipleInstanceRoleInputSpawner));
+        // The touch controls are hidden until a touch processor is engaged and shows the parts it uses.
+        var touch = New("Touch", input, typeof(TouchCharacterInput), typeof(TouchCarInput), typeof(TouchPassengerInput), typeof(TouchHelicopterInput),
+            typeof(TouchHelicopterGunnerInput), typeof(TouchMenuInput), typeof(TouchLobbyInput));
+        var touchMenu = touch.GetComponent<TouchMenuInput>();
+        touchMenu.pauseButton = NewButton("Pause", touch.transform);
+        touchMenu.menuButton = NewButton("Menu", touch.transform);
+        touchMenu.pauseButton.gameObject.SetActive(false);
+        touchMenu.menuButton.gameObject.SetActive(false);
+        var controls = New("Shared Touch Controls", input).transform;
+        // Sliders of radius 1: movement (or speed) at the left, aim at the right.
+        foreach (var (part, x, highlights) in new[] { ("Movement", -4f, new[] { "Jump", "Duck" }), ("Aim", 4f, new[] { "Fire" }),
+            ("Forwards Backwards", -4f, new string[0]), ("Left Right", 0f, new string[0]) })
+        {
+            var t = New(part, controls).transform;
+            New("Slider", t, typeof(Slider)).transform.position = new Vector3(x, -2, 0);
+            if (highlights.Length == 0)
+                continue;
+            var boundary = New("Boundary", t).transform;
+            foreach (var highlight in highlights)
+            {
+                var pair = New(highlight + " Highlight", boundary).transform;
+                New("Inactive", pair);
+                New("Active", pair);
+            }
+        }
+        var buttons = New("Left Right Buttons", controls).transform;
+        NewButton("Left", buttons);
+        NewButton("Right", buttons);
+        foreach (var name in new[] { "Enter Vehicle", "Exit Vehicle", "Next Weapon" })
+            NewButton(name, controls);
+        controls.gameObject.SetActive(false);
 
         var playerInfo = New("Player Info", root).transform;
         for (int i = 1; i <= 4; i++)

@@ -203,54 +203,35 @@ public class InputTests : GameTest
         Assert.Equal((typeof(KeyboardAndMouseCharacterInput), 0f), (character.GetCurrentProcessorType(), character.Movement));
     }
 
-    // The touch processors and the shared touch controls they show; sliders of radius 1 at y = -2.
-    static void TouchControls(Transform input)
-    {
-        var touch = Scenes.New("Touch", input, typeof(TouchCharacterInput), typeof(TouchCarInput), typeof(TouchPassengerInput), typeof(TouchHelicopterInput),
-            typeof(TouchHelicopterGunnerInput), typeof(TouchMenuInput), typeof(TouchLobbyInput));
-        var menu = touch.GetComponent<TouchMenuInput>();
-        menu.pauseButton = Scenes.NewButton("Pause", touch.transform);
-        menu.menuButton = Scenes.NewButton("Menu", touch.transform);
-        var controls = Scenes.New("Shared Touch Controls", input).transform;
-        foreach (var (part, x, highlights) in new[] { ("Movement", -4f, new[] { "Jump", "Duck" }), ("Aim", 4f, new[] { "Fire" }),
-            ("Forwards Backwards", -4f, new string[0]), ("Left Right", 0f, new string[0]) })
-        {
-            var t = Scenes.New(part, controls).transform;
-            Scenes.New("Slider", t, typeof(Slider)).transform.position = new Vector3(x, -2, 0);
-            var boundary = Scenes.New("Boundary", t).transform;
-            foreach (var highlight in highlights)
-            {
-                var pair = Scenes.New(highlight + " Highlight", boundary).transform;
-                Scenes.New("Inactive", pair);
-                Scenes.New("Active", pair);
-            }
-        }
-        var buttons = Scenes.New("Left Right Buttons", controls).transform;
-        Scenes.NewButton("Left", buttons);
-        Scenes.NewButton("Right", buttons);
-        foreach (var name in new[] { "Enter Vehicle", "Exit Vehicle", "Next Weapon" })
-            Scenes.NewButton(name, controls);
-    }
-
-    // Fingers 1 and 2 on the movement and aim sliders, at these offsets in slider radii.
+    // Fingers 1 and 2 on the permanent system's movement and aim sliders, at these offsets in slider radii.
     static void Touch(TouchPhase phase, Vector2 movement, Vector2 aim)
     {
         var camera = Utility.UICamera;
-        Vector2 At(float x, Vector2 offset) => camera.WorldToScreenPoint(new Vector3(x + offset.x, -2 + offset.y, 0));
-        Input.SetTouches(new Touch { fingerId = 1, phase = phase, position = At(-4, movement) }, new Touch { fingerId = 2, phase = phase, position = At(4, aim) });
+        Vector2 At(string part, Vector2 offset)
+        {
+            var slider = Utility.PermanentSystem.Find("Input/Shared Touch Controls/" + part).GetComponentInChildren<Slider>(true);
+            return camera.WorldToScreenPoint(slider.transform.position + (Vector3)(offset * slider.radius));
+        }
+        Input.SetTouches(new Touch { fingerId = 1, phase = phase, position = At("Movement", movement) }, new Touch { fingerId = 2, phase = phase, position = At("Aim", aim) });
         EngineLoop.Step();
     }
 
     [Fact]
-    public void TouchSlidersMoveAndAimAndTouchButtonsLeaveASeatAndOpenTheMenu()
+    public void ATouchPlayerJoinsTheLobbyItsSlidersMoveAndAimAndTouchButtonsLeaveASeatAndOpenTheMenu()
     {
         Application.platform = RuntimePlatform.IPhonePlayer;
         Input.touchSupported = true;
-        Lobby(touch: TouchControls);
-        var player = Spawn(0);
+        // The start's scenes: the touchscreen is the lobby's player 1, who taps Start and plays the level.
+        Scenes.RegisterAll();
+        Application.LoadLevel(LevelLoader.LobbySceneName);
+        EngineLoop.Step(5);
+        Assert.IsType<TouchLobbyInput>(Assert.Single(ControlAssignment.LobbyInputsForPlayer(0)).CurrentProcessor);
+        Click(UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Single(item => item.name == "Start"));
+        EngineLoop.Step(3);
+        Assert.Equal(Scenes.LevelName, Application.loadedLevelName);
+        var player = Assert.Single(Player.ActivePlayers).gameObject;
         var character = player.GetComponent<CharacterInput>();
-        character.SetUsed(true);
-        EngineLoop.Step();
+        Assert.Equal(typeof(TouchCharacterInput), character.GetCurrentProcessorType());
         var controls = Utility.PermanentSystem.Find("Input/Shared Touch Controls");
         bool Shown(string name) => controls.Find(name).gameObject.activeInHierarchy;
         Assert.Equal((true, true, false, false), (Shown("Movement"), Shown("Aim"), Shown("Forwards Backwards"), Shown("Exit Vehicle")));
@@ -260,6 +241,11 @@ public class InputTests : GameTest
         Assert.True(character.Jump && character.Fire);
         Near(new Vector2(0, 0.9f), character.RelativeAim(Vector2.zero));
         Assert.True(Shown("Movement/Boundary/Jump Highlight/Active") && Shown("Aim/Boundary/Fire Highlight/Active"));
+        // Held, the movement runs the character right.
+        var avatar = player.GetComponent<Player>().Avatar.transform;
+        for (int i = 0; i < 30; i++)
+            Touch(TouchPhase.Stationary, new Vector2(0.8f, 0), new Vector2(0, 0.9f));
+        Assert.True(avatar.position.x > 0.5f, avatar.position.ToString());
         // Inside the movement dead zone; aiming short of the rim does not fire.
         Touch(TouchPhase.Moved, new Vector2(0.3f, -0.7f), new Vector2(0.5f, 0));
         Assert.Equal((0f, false, true, false), (character.Movement, character.Jump, character.Duck, character.Fire));

@@ -52,15 +52,14 @@ public class LobbyTests : GameTest
         return go;
     }
 
-    // The start's permanent system; touch adds the test's touch controls under its "Input".
-    internal static Transform PermanentSystem(Action<Transform> touch = null)
+    // The start's permanent system.
+    internal static Transform PermanentSystem()
     {
         Transform root = null;
         EngineLoop.Build(() =>
         {
             Scenes.PermanentSystem();
             root = GameObject.Find("/" + PermanentSystemLoader.PermanentSystemSceneName).transform;
-            touch?.Invoke(root.Find("Input"));
         });
         // The gamepad table is made once a process (XboxishGamepad's static constructor) and keeps its pads' edge
         // state and last frame; a fresh run starts them clean.
@@ -73,9 +72,9 @@ public class LobbyTests : GameTest
 
     // The permanent system and the lobby's player screen (ControlAssignment with all its fields), stepped until the
     // lobby inputs exist and the devices present have been placed; more builds the test's own screens.
-    internal static ControlAssignment Lobby(Action more = null, Action<Transform> touch = null)
+    internal static ControlAssignment Lobby(Action more = null)
     {
-        PermanentSystem(touch);
+        PermanentSystem();
         ControlAssignment a = null;
         EngineLoop.Build(() =>
         {
