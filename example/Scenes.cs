@@ -242,7 +242,8 @@ public static class Scenes
         var top = avatar.AddComponent<CircleCollider2D>();
         top.radius = 0.4f;
         top.offset = new Vector2(0, 1.6f);
-        foreach (var type in new[] { typeof(ControlSlot), typeof(CharacterControl2D), typeof(Health), typeof(CameraPositionInfluencer) })
+        // Online, ControlSlot sends control requests and ownership through the character's NetworkView.
+        foreach (var type in new[] { typeof(NetworkView), typeof(ControlSlot), typeof(CharacterControl2D), typeof(Health), typeof(CameraPositionInfluencer) })
             avatar.AddComponent(type);
 
         var pivots = New("Weapon Pivots", avatar.transform).transform;

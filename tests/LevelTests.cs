@@ -373,12 +373,12 @@ public class LevelTests : GameTest
         }
     }
 
-    // Online the server starts the level for every peer (here, itself); the menu then leaves the game running.
+    // Online the server starts the level for every peer (here, itself) and its player's character appears; the menu
+    // then leaves the game running.
     [Fact]
     public void AServerStartsTheLevelAndItsMenuDoesNotPause()
     {
-        Lobby(extra: () => GameObject.Find("/Player Spawn Points").transform.GetChild(0).GetComponent<PlayerSpawner>()
-            .playerPrefab.GetComponent<Player>().avatarPrefab.AddComponent<NetworkView>());
+        Lobby();
         Network.InitializeServer(4, 25001, false);
         EngineLoop.Step();
         LevelLoader.StartGame();
@@ -386,6 +386,7 @@ public class LevelTests : GameTest
 
         Assert.Equal(Level, Application.loadedLevelName);
         var player = Assert.Single(Player.ActivePlayers);
+        Assert.NotNull(player.Avatar);
         Assert.True(player.Avatar.IsControlledBy(player.gameObject));
         Assert.True(Info("Player Info/Player 1").activeSelf);
         Input.SetKey("escape", true);
