@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Scenes;
 
-// The lobby (issue 5): device buttons in player columns, buttons and screens, mode, difficulty, colours, level and
+// The lobby: device buttons in player columns, buttons and screens, mode, difficulty, colours, level and
 // start, and the networked lobby on the stand-in's single peer as server. The scene helpers here are shared with
 // InputTests.
 public class LobbyTests : GameTest
@@ -52,15 +52,14 @@ public class LobbyTests : GameTest
         return go;
     }
 
-    // The start's permanent system; touch adds the test's touch controls under its "Input".
-    internal static Transform PermanentSystem(Action<Transform> touch = null)
+    // The start's permanent system.
+    internal static Transform PermanentSystem()
     {
         Transform root = null;
         EngineLoop.Build(() =>
         {
             Scenes.PermanentSystem();
             root = GameObject.Find("/" + PermanentSystemLoader.PermanentSystemSceneName).transform;
-            touch?.Invoke(root.Find("Input"));
         });
         // The gamepad table is made once a process (XboxishGamepad's static constructor) and keeps its pads' edge
         // state and last frame; a fresh run starts them clean.
@@ -73,9 +72,9 @@ public class LobbyTests : GameTest
 
     // The permanent system and the lobby's player screen (ControlAssignment with all its fields), stepped until the
     // lobby inputs exist and the devices present have been placed; more builds the test's own screens.
-    internal static ControlAssignment Lobby(Action more = null, Action<Transform> touch = null)
+    internal static ControlAssignment Lobby(Action more = null)
     {
-        PermanentSystem(touch);
+        PermanentSystem();
         ControlAssignment a = null;
         EngineLoop.Build(() =>
         {
