@@ -493,9 +493,11 @@ public class DrawingCameraTests : QuietGameTest
             crate.transform.position = new Vector3(18, 0, 0);
             New("Sensor", crate.transform, sensor);
             goal = New("Goal", null, typeof(BoxCollider2D), typeof(TriggeredByAnyPlayer), typeof(NetworkView), typeof(LevelComplete));
+            (goal.transform.position, goal.GetComponent<BoxCollider2D>().isTrigger) = (new Vector3(2, 0, 0), true);
             goal.GetComponent<LevelComplete>().toActivate = New("End");
             goal.GetComponent<LevelComplete>().toActivate.SetActive(false);
-            player = NewPlayer(Vector3.zero);
+            player = NewPlayer(Vector3.zero, typeof(Rigidbody2D));
+            player.avatarPrefab.GetComponent<Rigidbody2D>().isKinematic = true;
         });
         EngineLoop.Step();
         EngineLoop.SendToAll("OnLoadedLevelEverywhere");
@@ -513,8 +515,10 @@ public class DrawingCameraTests : QuietGameTest
         EngineLoop.Step(2);
         Assert.False(enemy.activeSelf);
 
-        goal.SendMessage("OnTriggerEnter2D", player.Controlling.GetComponent<Collider2D>());
-        EngineLoop.Step();
+        // The player's avatar moves into the goal.
+        player.Controlling.GetComponent<Rigidbody2D>().velocity = new Vector2(10, 0);
+        for (int i = 0; i < 10; i++)
+            Host.Step();
         Assert.True(goal.GetComponent<LevelComplete>().toActivate.activeSelf);
         camera.transform.position = new Vector3(35, 0, -10);
         EngineLoop.Step(5);

@@ -54,7 +54,7 @@ public class InputTests : GameTest
         var passenger = player.GetComponent<PassengerInput>();
         var pilot = player.GetComponent<HelicopterInput>();
         var gunner = player.GetComponent<HelicopterGunnerInput>();
-        Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(5, 3, 0));
+        Input.mousePosition = ScreenPoint(new Vector3(5, 3, 0));
         var keys = new[] { KeyCode.A, KeyCode.Space, KeyCode.S, KeyCode.Mouse0 };
         foreach (var key in keys)
             Input.SetKey(key, true);
@@ -210,7 +210,7 @@ public class InputTests : GameTest
         Vector2 At(string part, Vector2 offset)
         {
             var slider = Utility.PermanentSystem.Find("Input/Shared Touch Controls/" + part).GetComponentInChildren<Slider>(true);
-            return camera.WorldToScreenPoint(slider.transform.position + (Vector3)(offset * slider.radius));
+            return ScreenPoint(slider.transform.position + (Vector3)(offset * slider.radius), camera);
         }
         Input.SetTouches(new Touch { fingerId = 1, phase = phase, position = At("Movement", movement) }, new Touch { fingerId = 2, phase = phase, position = At("Aim", aim) });
         EngineLoop.Step();

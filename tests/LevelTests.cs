@@ -62,6 +62,13 @@ public class LevelTests : GameTest
             ((GameObject)Object.Instantiate(first.gameObject, new Vector3(4 * i, 1, 0), Quaternion.identity)).transform.parent = first.parent;
     }
 
+    // Frames stepped by the host (a fixed step each, 0.02 s).
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            Host.Step();
+    }
+
     static void Near(Vector2 expected, Vector2 actual)
     {
         Assert.True(Vector2.Distance(expected, actual) < 0.1f, expected + " expected, not " + actual);
@@ -110,10 +117,22 @@ public class LevelTests : GameTest
         Assert.Equal("Machine Gun", Label("Player Info/Player 1/Weapon"));
         Assert.False(Info("Player Info/Player 1/Score").activeSelf);
 
-        // The keyboard drives the avatar: D runs right.
+        // The keyboard drives the avatar: D runs right; S then ducks it, lowering its collider on the same bottom, and
+        // it slides to a stop.
         Input.SetKey("d", true);
-        EngineLoop.Step(30);
+        Frames(30);
         Assert.True(avatar.transform.position.x > 0.5f);
+        Input.SetKey("s", true);
+        Frames(2);
+        var box = avatar.GetComponent<BoxCollider2D>();
+        Assert.Equal((0.6f, 0.3f), (box.size.y, box.offset.y));
+        var ducked = avatar.transform.position.x;
+        Frames(60);
+        var stopped = avatar.transform.position.x;
+        Frames(1);
+        Assert.Equal(stopped, avatar.transform.position.x);
+        // From the run's 11.94 units/s at 10.4 units/s², about 6.9 units.
+        Assert.InRange(stopped - ducked, 6f, 7.5f);
     }
 
     [Theory]
@@ -155,7 +174,8 @@ public class LevelTests : GameTest
     }
 
     // Campaign-only rules: lives are linked (a life is spent, the HUD shows it, and the avatar respawns at its
-    // older safe position). Versus drops the lives, and a respawn keeps the position.
+    // older safe position: where it stood on the ground the frame before last). Versus drops the lives, and a
+    // respawn keeps the position.
     [Theory]
     [InlineData(GameMode.Campaign)]
     [InlineData(GameMode.Versus)]
@@ -163,11 +183,11 @@ public class LevelTests : GameTest
     {
         var player = Play(mode)[0];
         var avatar = player.Avatar.gameObject;
-        var ground = GameObject.Find("Ground").GetComponent<Collider2D>();
+        // The avatar's feet (its bottom circle, radius 0.4) on the ground's top (y = 0).
         foreach (var x in new[] { 3f, 5f })
         {
-            avatar.transform.position = new Vector3(x, 1, 0);
-            avatar.SendMessage("OnCollisionEnter2D", new Collision2D(ground, new[] { new ContactPoint2D(new Vector2(x, 0), Vector2.up) }));
+            avatar.transform.position = new Vector3(x, 0.4f, 0);
+            Host.Step();
         }
         avatar.transform.position = new Vector3(9, -20, 0);
 
@@ -182,7 +202,25 @@ public class LevelTests : GameTest
         Assert.Equal(campaign ? 1 : 0, Info("Player Info/Player 1/Bar").transform.localScale.x);
         Assert.Equal(campaign, Info("Player Info/Player 1/Lives").activeSelf);
         Assert.Equal(campaign ? "2" : "", Label("Player Info/Player 1/Lives"));
-        Near(campaign ? new Vector2(3, 1) : new Vector2(9, -20), avatar.transform.position);
+        Near(campaign ? new Vector2(3, 0.4f) : new Vector2(9, -20), avatar.transform.position);
+    }
+
+    // Falling onto a one-way platform (a trigger on the ground layer), the avatar lands and stands on it.
+    [Fact]
+    public void TheAvatarLandsOnAOneWayPlatform()
+    {
+        var avatar = Play(extra: () =>
+        {
+            var platform = Scenes.Block("Platform", new Vector2(0, 4), new Vector2(4, 0.5f), 27);
+            (platform.tag, platform.GetComponent<BoxCollider2D>().isTrigger) = ("One-way Platform", true);
+            GameObject.Find("Spawn Point").transform.position = new Vector3(0, 6, 0);
+        })[0].Avatar.transform;
+        Frames(60);
+        var y = avatar.position.y;
+        Frames(30);
+        Assert.Equal(y, avatar.position.y);
+        // Its feet, 0.4 below it, at most a step's fall into the platform's top (4.25).
+        Assert.InRange(y, 4.5f, 4.65f);
     }
 
     // Objects and components go by the player count and difficulty; damage grows with both ("x2" multiplies per
@@ -211,6 +249,8 @@ public class LevelTests : GameTest
         Assert.Equal(damages, string.Join(",", new[] { "x2", "50%", "3" }.Select(a => GameObject.Find("Damager " + a).GetComponent<DamageOtherOnCollision>().damage)));
     }
 
+    // The player runs into the level's end, a trigger, after a second of play, a second in the menu (paused, and
+    // closed on a frame of no time: the character's root motion must not divide by it) and a second of running.
     [Fact]
     public void ACampaignLevelCompletesWhenAPlayerReachesItsEnd()
     {
@@ -218,6 +258,8 @@ public class LevelTests : GameTest
         {
             var goal = Scenes.New("Goal", null, typeof(BoxCollider2D), typeof(TriggeredByAnyPlayer), typeof(NetworkView), typeof(LevelComplete));
             goal.GetComponent<BoxCollider2D>().isTrigger = true;
+            // A second's run to the right; on Ignore Raycast, or the character's ground probes would take it for a slope.
+            (goal.transform.position, goal.layer) = (new Vector3(12, 1, 0), 2);
             var end = Scenes.New("End", goal.transform, typeof(EndOfLevelTimeSlower), typeof(EndOfLevelUIActivator), typeof(EndOfLevelCameraMover));
             end.SetActive(false);
             goal.GetComponent<LevelComplete>().toActivate = end;
@@ -226,25 +268,26 @@ public class LevelTests : GameTest
         })[0];
         var menu = Info("In-Game UI/Menu");
         var endOfLevel = Info("In-Game UI/End of Level");
+        var avatar = player.Avatar.transform;
 
-        // A second of play, a second in the menu (paused), a second of play.
-        EngineLoop.Step(60);
+        Frames(50);
         Input.SetKey("escape", true);
-        EngineLoop.Step();
+        Host.Step();
         Input.SetKey("escape", false);
-        EngineLoop.Step(60);
+        Frames(50);
         Assert.True(menu.activeSelf);
         Assert.Equal(0, Time.timeScale);
         Input.SetKey("escape", true);
-        EngineLoop.Step();
+        Host.Step();
         Input.SetKey("escape", false);
         Assert.False(menu.activeSelf);
         Assert.Equal(1, Time.timeScale);
-        EngineLoop.Step(60);
+        Input.SetKey("d", true);
+        Frames(1);
+        Assert.False(float.IsNaN(avatar.position.x));
+        Frames(44);
         Assert.Null(LevelTimer.LevelTime);
-
-        GameObject.Find("Goal").SendMessage("OnTriggerEnter2D", player.Avatar.GetComponent<Collider2D>());
-        EngineLoop.Step();
+        Frames(5);
         Assert.InRange(LevelTimer.LevelTime.Value, 2f, 2.1f);
         Assert.True(GameObject.Find("Enemy").GetComponent<Health>().IsExhausted);
         Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "Scores.dat")));
@@ -337,11 +380,13 @@ public class LevelTests : GameTest
         Assert.Equal(new[] { false, false }, prompt.Cast<Transform>().Select(t => t.gameObject.activeSelf));
     }
 
-    // A client that loses the server in a level goes back to the lobby; in the lobby nothing happens.
+    // A client that loses the server in a level goes back to the lobby; in the lobby nothing happens, nor to a server
+    // that disconnects in a level. (The stand-in's peer is never a client: the client's loss is told by hand.)
     [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void LosingTheServerOutsideTheLobbyReturnsToIt(bool inLevel)
+    [InlineData(true, false)]
+    [InlineData(false, false)]
+    [InlineData(true, true)]
+    public void LosingTheServerOutsideTheLobbyReturnsToIt(bool inLevel, bool server)
     {
         if (inLevel)
             Play();
@@ -349,11 +394,17 @@ public class LevelTests : GameTest
             Lobby();
         var before = GameObject.Find("Main Camera");
 
-        EngineLoop.SendToAll("OnDisconnectedFromServer", NetworkDisconnection.LostConnection);
+        if (server)
+        {
+            Network.InitializeServer(4, 25001, false);
+            Network.Disconnect();
+        }
+        else
+            EngineLoop.SendToAll("OnDisconnectedFromServer", NetworkDisconnection.LostConnection);
         EngineLoop.Step(2);
 
-        Assert.Equal(LevelLoader.LobbySceneName, Application.loadedLevelName);
-        Assert.Equal(inLevel, before == null);
+        Assert.Equal(server ? Level : LevelLoader.LobbySceneName, Application.loadedLevelName);
+        Assert.Equal(inLevel && !server, before == null);
         Assert.False(ClientDisconnection.Disconnection);
         Assert.Single(Object.FindObjectsOfType<PlayerSlotAssignments>());
     }

@@ -146,30 +146,41 @@ public class LobbyTests : GameTest
         Assert.Equal(2, ControlAssignment.PlayerCount());
     }
 
+    // The pixel at which the camera (the main one if none is given) sees a point of the world.
+    internal static Vector3 ScreenPoint(Vector3 world, Camera camera = null)
+    {
+        var viewport = (camera ?? Camera.main).WorldToViewportPoint(world);
+        return new Vector3(viewport.x * UnityEngine.Screen.width, viewport.y * UnityEngine.Screen.height, 0);
+    }
+
+    // The left mouse button pressed (or released) at that point of the world; the engine sees it on the next frame.
+    internal static void Mouse(Vector3 world, bool down)
+    {
+        Input.mousePosition = ScreenPoint(world);
+        Input.SetKey("mouse 0", down);
+    }
+
     [Fact]
     public void ADraggedButtonDropsIntoTheNearestColumn()
     {
         var assignment = Lobby();
         var button = InputButton("Keyboard and Mouse");
         EngineLoop.Step(60);
-        var camera = Camera.main;
-        Input.mousePosition = camera.WorldToScreenPoint(button.transform.position);
-        button.SendMessage("OnMouseDown");
+        Mouse(button.transform.position, true);
         EngineLoop.Step();
-        Input.mousePosition = camera.WorldToScreenPoint(new Vector3(0.5f, 1, 0));
+        Input.mousePosition = ScreenPoint(new Vector3(0.5f, 1, 0));
         EngineLoop.Step(2);
         Assert.Equal(0.5f, button.transform.position.x, 3);
         Assert.Equal(DragTargetColor, assignment.playerHeadings[2].color);
-        button.SendMessage("OnMouseUp");
+        Mouse(new Vector3(0.5f, 1, 0), false);
         EngineLoop.Step(2);
         Assert.Equal(2, ColumnOf(Keyboard));
 
-        Input.mousePosition = camera.WorldToScreenPoint(button.transform.position);
-        button.SendMessage("OnMouseDown");
+        Mouse(button.transform.position, true);
         EngineLoop.Step();
-        Input.mousePosition = camera.WorldToScreenPoint(new Vector3(9, 0, 0));
+        Mouse(new Vector3(9, 0, 0), true);
         EngineLoop.Step();
-        button.SendMessage("OnMouseUp");
+        Mouse(new Vector3(9, 0, 0), false);
         EngineLoop.Step(2);
         Assert.Equal(-1, ColumnOf(Keyboard));
         Assert.Equal(0, ControlAssignment.PlayerCount());
@@ -178,11 +189,15 @@ public class LobbyTests : GameTest
     [Fact]
     public void ButtonsAreHighlightedAndPressedWithAGamepadAndClickedWithTheMouse()
     {
-        Button first = null, hidden = null, last = null;
+        Button first = null, hidden = null, last = null, plain = null;
         GameObject menu = null, next = null;
         Lobby(() =>
         {
             menu = Screen("Menu");
+            // A button without a tk2dUIItem takes the engine's mouse events on its collider.
+            plain = New("Plain", menu.transform, typeof(BoxCollider), typeof(Button)).GetComponent<Button>();
+            Text("Text", plain.transform);
+            plain.transform.position = new Vector3(4, -4, 0);
             first = NewButton("First", menu.transform, "First");
             hidden = NewButton("Hidden", menu.transform);
             last = NewButton("Last", menu.transform);
@@ -202,6 +217,14 @@ public class LobbyTests : GameTest
         Assert.Equal(Color.white, firstText.color);
         Click(first);
         Assert.Equal(1, firstPresses);
+        int plainPresses = 0;
+        plain.Pressed += () => plainPresses++;
+        Mouse(plain.transform.position, true);
+        EngineLoop.Step();
+        Assert.Equal((0, true), (plainPresses, plain.IsDownNow));
+        Mouse(plain.transform.position, false);
+        EngineLoop.Step();
+        Assert.Equal((1, false), (plainPresses, plain.IsDownNow));
 
         var pad = Pad();
         EngineLoop.Step(2);

@@ -192,10 +192,11 @@ public class SmallScriptTests : QuietGameTest
         Assert.Equal(2 / 0.75f, speeds[0], 3);
     }
 
+    // The display's OnGUI, and JoystickList's, draw nothing here: they only have to run without errors.
     [Fact]
     public void FixedUpdateJitterDisplayLogsFramesWithOtherThanOneFixedUpdate()
     {
-        New("Jitter", null, typeof(FixedUpdateJitterDisplay));
+        New("Jitter", null, typeof(FixedUpdateJitterDisplay), typeof(JoystickList));
         EngineLoop.FrameTime = 0.02f;
         EngineLoop.Step();
         Assert.DoesNotContain("FixedUpdates", Log(() => EngineLoop.Step(4)));
@@ -205,38 +206,41 @@ public class SmallScriptTests : QuietGameTest
         Assert.Matches(@"0 FixedUpdates before frame (7|8)", Log(() => EngineLoop.Step(2)));
     }
 
+    // The logger is a body resting on a rock (a static box) with a trigger circle of its own; the mouse goes down over it
+    // on the first frame and up on the second, the host's (one fixed step, 0.02 s), which gives the contacts.
     [Fact]
     public void LogScriptsReportWhatHappened()
     {
-        EngineLoop.FrameTime = 0.25f;
-        GameObject limb = null, logger = null, other = null;
+        GameObject limb = null, logger = null;
         Player player = NewPlayer(new Vector3(3, 0, 0));
         EngineLoop.Build(() =>
         {
+            MainCamera(new Vector3(0, 0, -10));
             var parent = New("Torso").transform;
             limb = New("Arm", parent, typeof(LogDistanceToParent), typeof(LogWorldPosition), typeof(LogWorldEulerAngles));
             limb.transform.localPosition = new Vector3(3, 4, 0);
             limb.transform.localRotation = Quaternion.Euler(0, 0, 90);
-            logger = New("Logger", null, typeof(LogCollisionEnter2D), typeof(LogTriggerEnter), typeof(LogFrameTimes), typeof(TestButton),
-                typeof(Targeter), typeof(LogTargeterTargets));
-            other = New("Rock", null, typeof(BoxCollider2D), typeof(BoxCollider));
+            logger = New("Logger", null, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(CircleCollider2D), typeof(LogCollisionEnter2D), typeof(LogTriggerEnter),
+                typeof(LogFrameTimes), typeof(TestButton), typeof(Targeter), typeof(LogTargeterTargets));
+            logger.GetComponent<Rigidbody2D>().gravityScale = 0;
+            logger.GetComponent<CircleCollider2D>().isTrigger = true;
+            Block("Rock", new Vector2(0, -0.9f), Vector2.one);
         });
         var log = Log(() =>
         {
-            EngineLoop.Step(2);
-            logger.SendMessage("OnCollisionEnter2D", new Collision2D(other.GetComponent<Collider2D>(), new ContactPoint2D[0]));
-            logger.SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
-            logger.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
-            logger.SendMessage("OnMouseUpAsButton");
+            LobbyTests.Mouse(logger.transform.position, true);
+            EngineLoop.Step();
+            Input.SetKey("mouse 0", false);
+            Host.Step();
         });
 
         Assert.Contains("2 Arm 5", log);
         Assert.Contains("2 Arm (3, 4, 0)", log);
         Assert.Contains("2 Arm (0.0, 0.0, 90.0)", log);
-        Assert.Contains("2 0.25", log);
+        Assert.Contains("2 0.02", log);
         Assert.Contains("2 Targets: Avatar", log);
         Assert.Contains("2 collided with Rock", log);
-        Assert.Equal(2, Regex.Matches(log, "2 triggered by Rock").Count);
+        Assert.Single(Regex.Matches(log, "2 triggered by Rock"));
         Assert.Contains("2 Logger OnMouseUpAsButton", log);
         Assert.DoesNotContain("Exception", log);
     }
