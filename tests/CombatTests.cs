@@ -97,7 +97,7 @@ public abstract class CombatArena : GameTest, IDisposable
         });
     }
 
-    protected static readonly Color[] bodyColors = { Color.red, Color.green, Color.blue, Color.yellow };
+    protected static readonly Color[] bodyColors = { new Color(1, 0, 0), new Color(0, 1, 0), Color.blue, Color.yellow };
 
     // A player as PlayerSpawner makes one: details first, then the keyboard processors for its roles (pass
     // keyboard: false for a player driven by the test's own requests).
@@ -105,7 +105,7 @@ public abstract class CombatArena : GameTest, IDisposable
     {
         var go = (GameObject)Object.Instantiate(playerPrefab, at, Quaternion.identity);
         var player = go.GetComponent<Player>();
-        player.SetPlayerDetails(index, LevelLoader.Mode == GameMode.Versus ? index : 0, new CharacterColors(bodyColors[index], Color.gray, Color.black));
+        player.SetPlayerDetails(index, LevelLoader.Mode == GameMode.Versus ? index : 0, new CharacterColors(bodyColors[index], Color.gray, new Color(0, 0, 0)));
         var km = Utility.PermanentSystem.Find("Input/Keyboard And Mouse");
         if (keyboard)
         {
@@ -212,7 +212,7 @@ public abstract class CombatArena : GameTest, IDisposable
     // The mouse over a point of the level's plane (z = 0).
     protected static void AimAt(Vector2 world)
     {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+        Input.mousePosition = ScreenPoint(Camera.main, world);
     }
 
     protected static void Press(string key)
@@ -353,7 +353,7 @@ public class CombatTests : CombatArena
         foreach (var (x, floor) in new[] { (2f, ground), (4f, ground), (6f, lava) })
         {
             avatar.position = new Vector3(x, 0, 0);
-            Collide(avatar.gameObject, floor, Vector2.up);
+            Collide(avatar.gameObject, floor, new Vector2(0, 1));
         }
         avatar.position = new Vector3(8, -10, 0);
         pit.SendMessage("OnTriggerEnter2D", avatar.GetComponent<Collider2D>());
@@ -455,11 +455,11 @@ public class CombatTests : CombatArena
         var color = player.Avatar.GetComponent<CharacterColor>();
         var health = player.Avatar.GetComponent<Health>();
         health.Damage(10);
-        Assert.Equal((Color32)FlashCharacterOnDamage.GetHitVersion(Color.green), color.bodyColor);
+        Assert.Equal((Color32)FlashCharacterOnDamage.GetHitVersion(new Color(0, 1, 0)), color.bodyColor);
         EngineLoop.Step(7);
-        Assert.Equal((Color32)Color.green, color.bodyColor);
+        Assert.Equal((Color32)new Color(0, 1, 0), color.bodyColor);
         health.Damage(100);
-        Assert.Equal((Color32)Color.green, color.bodyColor);
+        Assert.Equal((Color32)new Color(0, 1, 0), color.bodyColor);
         NoErrors();
     }
 

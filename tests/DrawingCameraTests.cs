@@ -98,10 +98,10 @@ public class DrawingCameraTests : QuietGameTest
         for (int i = 0; i < 3; i++)
             dots.AddDotWithShadow(new Vector3(i, 5, 0), 1, red, 1);
         EngineLoop.Step();
-        Assert.Equal((24, 36, 6), (mesh.vertexCount, mesh.triangles.Length, Dots(mesh).Length));
+        Assert.Equal((24, 36, 6), (mesh.vertices.Length, mesh.triangles.Length, Dots(mesh).Length));
         dots.AddDotWithShadow(new Vector3(-3, 0, 0), 1, red, 1);
         EngineLoop.Step();
-        Assert.Equal(24, mesh.vertexCount);
+        Assert.Equal(24, mesh.vertices.Length);
         Near(new Vector3(-3, 0, 0), Dots(mesh).Last().centre);
         Assert.Equal(2, Dots(mesh).Length);
     }
@@ -128,22 +128,22 @@ public class DrawingCameraTests : QuietGameTest
             figure.face = face.GetComponent<LinesToChildren>();
             figure.helmet = helmet.GetComponent<FlatSprite>();
             var setter = New("Colour Setter", figure.transform).AddComponent<CharacterColorSetter>();
-            setter.bodyColor = Color.green;
+            setter.bodyColor = new Color(0, 1, 0);
             setter.helmetColor = Color.blue;
         });
         EngineLoop.Step();
 
         var face = (Color32)figure.faceColor;
         Assert.Equal(new[] {
-            (new Vector3(0, 1, 0), new Vector3(-1, 1, 0), (Color32)Color.green),
-            (new Vector3(0, 1, 0), new Vector3(1, 1, 0), (Color32)Color.green),
+            (new Vector3(0, 1, 0), new Vector3(-1, 1, 0), (Color32)new Color(0, 1, 0)),
+            (new Vector3(0, 1, 0), new Vector3(1, 1, 0), (Color32)new Color(0, 1, 0)),
             (new Vector3(0, 2, 0), new Vector3(0.2f, 2, 0), face) }, LinesAt(Vector3.zero));
         Assert.Equal(Color.blue, helmet.color);
 
         // The player's colours, as Player hands them over once it controls the figure.
-        figure.SetColors(new CharacterColors(Color.red, Color.yellow, Color.white));
+        figure.SetColors(new CharacterColors(new Color(1, 0, 0), Color.yellow, Color.white));
         EngineLoop.Step();
-        Assert.Equal(new[] { Color.red, Color.red, Color.white }.Select(c => (Color32)c), LinesAt(Vector3.zero).Select(l => l.color));
+        Assert.Equal(new[] { new Color(1, 0, 0), new Color(1, 0, 0), Color.white }.Select(c => (Color32)c), LinesAt(Vector3.zero).Select(l => l.color));
         Assert.Equal(Color.yellow, helmet.color);
     }
 
@@ -231,7 +231,7 @@ public class DrawingCameraTests : QuietGameTest
             crate = New("Crate");
             crate.transform.position = new Vector3(2, 1, 0);
             var look = crate.AddComponent<CurrentCollectionSprite>();
-            (look.spriteName, look.color, look.scale, look.shadowPlaneZ) = ("Crate", Color.red, new Vector3(2, 2, 1), 1);
+            (look.spriteName, look.color, look.scale, look.shadowPlaneZ) = ("Crate", new Color(1, 0, 0), new Vector3(2, 2, 1), 1);
             missing = New("Missing");
             missing.AddComponent<CurrentCollectionSprite>().spriteName = "Nothing";
             shape = New("Shape").transform;
@@ -243,7 +243,7 @@ public class DrawingCameraTests : QuietGameTest
         EngineLoop.Step();
 
         var sprite = crate.GetComponent<tk2dSprite>();
-        Assert.Equal((sprites, 1, Color.red, new Vector3(2, 2, 1)), (sprite.Collection, sprite.spriteId, sprite.color, sprite.scale));
+        Assert.Equal((sprites, 1, new Color(1, 0, 0), new Vector3(2, 2, 1)), (sprite.Collection, sprite.spriteId, sprite.color, sprite.scale));
         Assert.Null(missing.GetComponent<tk2dSprite>());
         // From a light 10 in front, the plane 1 behind takes a shadow 1.1 times as large and 1.1 times as far out.
         var shadow = crate.transform.Find("Sprite Shadow").GetComponent<tk2dSprite>();

@@ -60,4 +60,11 @@ public abstract class GameTest : IDisposable
     {
         EngineLoop.Reset();
     }
+
+    // Where the camera shows a world point, in pixels from the screen's lower left corner (z: the distance in front).
+    protected static Vector3 ScreenPoint(Camera camera, Vector3 world)
+    {
+        var viewport = camera.WorldToViewportPoint(world);
+        return new Vector3(viewport.x * camera.pixelWidth, viewport.y * camera.pixelHeight, viewport.z);
+    }
 }

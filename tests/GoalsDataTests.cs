@@ -78,7 +78,7 @@ public class GoalsDataTests : GameTest
 
         Lobby();
         var player = ControlAssignment.GetLocalPlayerID(0);
-        var colors = new CharacterColors(Color.red, Color.green, Color.blue);
+        var colors = new CharacterColors(new Color(1, 0, 0), new Color(0, 1, 0), Color.blue);
         Goals.Instance.GoalDone(0, "rover 720");
         HighScores.Record(LevelTests.Level, 42);
         LocalPlayerColorAssignments.SetColors(player, colors);
@@ -112,7 +112,7 @@ public class GoalsDataTests : GameTest
         EngineLoop.Build(() =>
         {
             var sprites = Scenes.New("Sprites").AddComponent<tk2dSpriteCollectionData>();
-            sprites.AddSprite("Line", new[] { Vector2.zero, Vector2.right, Vector2.up, Vector2.one }, new Material(Shader.Find("Sprite")), Vector3.one);
+            sprites.AddSprite("Line", new[] { Vector2.zero, Vector2.right, new Vector2(0, 1), Vector2.one }, new Material(Shader.Find("Sprite")), Vector3.one);
             foreach (var category in new[] { "vehicles", "levels" })
             {
                 var screen = Scenes.New(category).transform;

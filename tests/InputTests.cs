@@ -54,7 +54,7 @@ public class InputTests : GameTest
         var passenger = player.GetComponent<PassengerInput>();
         var pilot = player.GetComponent<HelicopterInput>();
         var gunner = player.GetComponent<HelicopterGunnerInput>();
-        Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(5, 3, 0));
+        Input.mousePosition = ScreenPoint(Camera.main, new Vector3(5, 3, 0));
         var keys = new[] { KeyCode.A, KeyCode.Space, KeyCode.S, KeyCode.Mouse0 };
         foreach (var key in keys)
             Input.SetKey(key, true);
@@ -236,7 +236,7 @@ public class InputTests : GameTest
     static void Touch(TouchPhase phase, Vector2 movement, Vector2 aim)
     {
         var camera = Utility.UICamera;
-        Vector2 At(float x, Vector2 offset) => camera.WorldToScreenPoint(new Vector3(x + offset.x, -2 + offset.y, 0));
+        Vector2 At(float x, Vector2 offset) => ScreenPoint(camera, new Vector3(x + offset.x, -2 + offset.y, 0));
         Input.SetTouches(new Touch { fingerId = 1, phase = phase, position = At(-4, movement) }, new Touch { fingerId = 2, phase = phase, position = At(4, aim) });
         EngineLoop.Step();
     }

@@ -127,7 +127,7 @@ public class LevelTests : GameTest
         Assert.Equal(3, LevelLoader.PlayerCount);
         Assert.Equal(new[] { 0, 1, 2 }, players.Select(p => p.PlayerIndex));
         Assert.Equal(teams, string.Join(",", players.Select(p => p.TeamIndex)));
-        var avatarXs = players.Select(p => Mathf.Round(p.Avatar.transform.position.x)).ToArray();
+        var avatarXs = players.Select(p => Mathf.RoundToInt(p.Avatar.transform.position.x)).ToArray();
         // The campaign keeps the points' order; versus shuffles them.
         if (xs != null)
             Assert.Equal(xs, string.Join(",", avatarXs));
@@ -166,7 +166,7 @@ public class LevelTests : GameTest
         foreach (var x in new[] { 3f, 5f })
         {
             avatar.transform.position = new Vector3(x, 1, 0);
-            avatar.SendMessage("OnCollisionEnter2D", new Collision2D(ground, new[] { new ContactPoint2D(new Vector2(x, 0), Vector2.up) }));
+            avatar.SendMessage("OnCollisionEnter2D", new Collision2D(ground, new[] { new ContactPoint2D(new Vector2(x, 0), new Vector2(0, 1)) }));
         }
         avatar.transform.position = new Vector3(9, -20, 0);
 

@@ -154,10 +154,10 @@ public class LobbyTests : GameTest
         var button = InputButton("Keyboard and Mouse");
         EngineLoop.Step(60);
         var camera = Camera.main;
-        Input.mousePosition = camera.WorldToScreenPoint(button.transform.position);
+        Input.mousePosition = ScreenPoint(camera, button.transform.position);
         button.SendMessage("OnMouseDown");
         EngineLoop.Step();
-        Input.mousePosition = camera.WorldToScreenPoint(new Vector3(0.5f, 1, 0));
+        Input.mousePosition = ScreenPoint(camera, new Vector3(0.5f, 1, 0));
         EngineLoop.Step(2);
         Assert.Equal(0.5f, button.transform.position.x, 3);
         Assert.Equal(DragTargetColor, assignment.playerHeadings[2].color);
@@ -165,10 +165,10 @@ public class LobbyTests : GameTest
         EngineLoop.Step(2);
         Assert.Equal(2, ColumnOf(Keyboard));
 
-        Input.mousePosition = camera.WorldToScreenPoint(button.transform.position);
+        Input.mousePosition = ScreenPoint(camera, button.transform.position);
         button.SendMessage("OnMouseDown");
         EngineLoop.Step();
-        Input.mousePosition = camera.WorldToScreenPoint(new Vector3(9, 0, 0));
+        Input.mousePosition = ScreenPoint(camera, new Vector3(9, 0, 0));
         EngineLoop.Step();
         button.SendMessage("OnMouseUp");
         EngineLoop.Step(2);

@@ -53,7 +53,7 @@ public class OutsideCodeTests : QuietGameTest
     public void VehiclePartsTakeTheColourOfThePlayerControllingThemAndTurnWhiteWhenLeft()
     {
         var player = New("Player", null, typeof(NetworkView), typeof(Player)).GetComponent<Player>();
-        player.SetPlayerDetails(0, 0, new CharacterColors(Color.green));
+        player.SetPlayerDetails(0, 0, new CharacterColors(new Color(0, 1, 0)));
         GameObject cannon = null, gunner = null;
         EngineLoop.Build(() =>
         {
@@ -68,7 +68,7 @@ public class OutsideCodeTests : QuietGameTest
         {
             var sprite = seat.GetComponentInChildren<tk2dSprite>();
             seat.SendMessage("SetController", player.gameObject);
-            Assert.Equal(Color.green, sprite.color);
+            Assert.Equal(new Color(0, 1, 0), sprite.color);
             seat.SendMessage("ClearController");
             Assert.Equal(Color.white, sprite.color);
         }

@@ -64,7 +64,7 @@ public class VehicleEnemyTests : CombatArena
         var shots = Copies(shot);
         Assert.NotEmpty(shots);
         foreach (var copy in shots)
-            Assert.True(Vector2.Angle(to - from, copy.GetComponent<Rigidbody2D>().velocity) < 0.1f);
+            Assert.True(Vector3.Angle(to - from, copy.GetComponent<Rigidbody2D>().velocity) < 0.1f);
     }
 
     [Fact]
@@ -85,7 +85,7 @@ public class VehicleEnemyTests : CombatArena
         Assert.Same(slot, player.Controlling);
         Assert.False(player.Avatar.gameObject.activeSelf);
         Assert.True(driver.activeSelf);
-        Assert.Equal((Color32)Color.red, driver.GetComponent<CharacterColor>().bodyColor);
+        Assert.Equal((Color32)new Color(1, 0, 0), driver.GetComponent<CharacterColor>().bodyColor);
         Assert.Equal(new Vector3(20, 20, 1), slot.highlight.transform.localScale);
 
         // D turns the car clockwise and A back; driving spins the wheels and pushes the body, which pitches back.
@@ -240,7 +240,7 @@ public class VehicleEnemyTests : CombatArena
         Assert.Same(gun, gunner.Controlling);
         var model = gun.transform.Find("Gun Seat Model");
         Assert.True(model.gameObject.activeSelf);
-        Assert.Equal((Color32)Color.red, model.GetComponent<CharacterColor>().bodyColor);
+        Assert.Equal((Color32)new Color(1, 0, 0), model.GetComponent<CharacterColor>().bodyColor);
 
         AimAt(new Vector2(5, 5));
         Hold(20, "mouse 0");
@@ -363,7 +363,7 @@ public class VehicleEnemyTests : CombatArena
             float t = delta.x / (8 * aim.x);
             Assert.True(t > 0);
             // The lower of the two arcs, nearer the straight line.
-            Assert.True(Vector2.Angle(aim, delta) < 30);
+            Assert.True(Vector3.Angle(aim, delta) < 30);
             Assert.Equal(delta.y, 8 * aim.y * t - 0.5f * 9.81f * 0.5f * t * t, 2);
         }
         NoErrors();
