@@ -14,14 +14,6 @@ namespace UnityEngine
         Dictionary<AvatarIKGoal, Vector3> ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
         Dictionary<AvatarIKGoal, float> ikWeights = new Dictionary<AvatarIKGoal, float>();
 
-        [SerializeField] float m_Speed = 1f;
-
-        public float speed
-        {
-            get { return m_Speed; }
-            set { m_Speed = value; }
-        }
-
         // The root motion of the current frame; set by the host.
         public Vector3 deltaPosition { get; set; }
 
@@ -81,11 +73,6 @@ namespace UnityEngine
             bools[id] = value;
         }
 
-        public void SetBool(string name, bool value)
-        {
-            SetBool(StringToHash(name), value);
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             AnimatorStateInfo info;
@@ -100,15 +87,10 @@ namespace UnityEngine
             return info;
         }
 
-        // Host side: the states a layer is in and is moving to (default: none).
+        // Host side: the state a layer is in (default: none).
         public void SetCurrentAnimatorStateInfo(int layerIndex, AnimatorStateInfo info)
         {
             currentStates[layerIndex] = info;
-        }
-
-        public void SetNextAnimatorStateInfo(int layerIndex, AnimatorStateInfo info)
-        {
-            nextStates[layerIndex] = info;
         }
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition)

@@ -37,11 +37,6 @@ namespace UnityEngine
         }
 
         // Builds the scene beside what is there.
-        public static void LoadLevelAdditive(int index)
-        {
-            Load(index, true);
-        }
-
         public static void LoadLevelAdditive(string name)
         {
             Load(levels.FindIndex(l => l.name == name), true);

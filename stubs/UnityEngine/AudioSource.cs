@@ -1,4 +1,4 @@
-// Stand-in for the engine's AudioSource: holds volume and pitch and whether it plays; no sound is made.
+// Stand-in for the engine's AudioSource: holds volume and pitch; no sound is made.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -16,18 +16,6 @@ namespace UnityEngine
         {
             get { return m_Pitch; }
             set { m_Pitch = value; }
-        }
-
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 }

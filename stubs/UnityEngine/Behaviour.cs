@@ -20,10 +20,5 @@ namespace UnityEngine
                     EngineLoop.Enable(this);
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledValue && attachedTo.activeInHierarchy; }
-        }
     }
 }

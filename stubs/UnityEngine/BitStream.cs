@@ -9,24 +9,11 @@ namespace UnityEngine
         readonly List<object> values = new List<object>();
         int readIndex;
 
-        // Host side: a writing stream, later turned into a reading one with BeginReading.
-        public BitStream(bool isWriting)
-        {
-            this.isWriting = isWriting;
-        }
-
         public bool isWriting { get; private set; }
 
         public bool isReading
         {
             get { return !isWriting; }
-        }
-
-        // Host side: from now on Serialize reads back what was written, from the first value.
-        public void BeginReading()
-        {
-            isWriting = false;
-            readIndex = 0;
         }
 
         void Next<T>(ref T value)

@@ -61,31 +61,12 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public void Expand(float amount)
-		{
-			amount *= 0.5f;
-			m_Extents += new Vector3(amount, amount, amount);
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min, hi = max;
 			return point.x >= lo.x && point.x <= hi.x
 				&& point.y >= lo.y && point.y <= hi.y
 				&& point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 lo = min, hi = max, blo = bounds.min, bhi = bounds.max;
-			return lo.x <= bhi.x && hi.x >= blo.x
-				&& lo.y <= bhi.y && hi.y >= blo.y
-				&& lo.z <= bhi.z && hi.z >= blo.z;
 		}
 
 		public Vector3 ClosestPoint(Vector3 point)
@@ -98,9 +79,6 @@ namespace UnityEngine
 		{
 			return (point - ClosestPoint(point)).sqrMagnitude;
 		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
 		public override bool Equals(object other)
 		{

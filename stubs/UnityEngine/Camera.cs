@@ -59,11 +59,5 @@ namespace UnityEngine
         {
             return ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var viewport = WorldToViewportPoint(position);
-            return new Vector3(viewport.x * pixelWidth, viewport.y * pixelHeight, viewport.z);
-        }
     }
 }

@@ -27,10 +27,5 @@ namespace UnityEngine
         {
             get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; }
         }
-
-        public Transform transform
-        {
-            get { return gameObject.transform; }
-        }
     }
 }

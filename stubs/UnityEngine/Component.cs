@@ -24,29 +24,14 @@ namespace UnityEngine
             return attachedTo.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return attachedTo.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return attachedTo.GetComponents<T>();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return attachedTo.GetComponents(type);
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return attachedTo.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return attachedTo.GetComponentInChildren(type, includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -62,16 +47,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return attachedTo.GetComponentInParent<T>();
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return attachedTo.GetComponentInParent(type);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return attachedTo.GetComponentsInParent<T>(includeInactive);
         }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -92,16 +67,6 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
             attachedTo.BroadcastMessage(methodName, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            attachedTo.SendMessageUpwards(methodName, value, options);
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options)
-        {
-            attachedTo.SendMessageUpwards(methodName, options);
         }
 
         // Destroying a Transform is refused by the engine; other components leave their object, after OnDisable and OnDestroy.

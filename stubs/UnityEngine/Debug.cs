@@ -10,11 +10,6 @@ namespace UnityEngine
             Console.Error.WriteLine(message);
         }
 
-        public static void LogWarning(object message, Object context = null)
-        {
-            Console.Error.WriteLine("Warning: " + message);
-        }
-
         public static void LogError(object message, Object context = null)
         {
             Console.Error.WriteLine("Error: " + message);

@@ -120,19 +120,9 @@ namespace UnityEngine
             return components.OfType<T>().ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return components.Where(type.IsInstanceOfType).ToArray();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return Family(true, includeInactive).OfType<T>().FirstOrDefault();
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return Family(true, includeInactive).FirstOrDefault(type.IsInstanceOfType);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -148,16 +138,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return Family(false, false).OfType<T>().FirstOrDefault();
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return Family(false, false).FirstOrDefault(type.IsInstanceOfType);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return Family(false, includeInactive).OfType<T>().ToArray();
         }
 
         // Messages reach every component of active objects, enabled or not; with RequireReceiver a message that
@@ -189,16 +169,6 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
             BroadcastMessage(methodName, null, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            Message(Family(false, false), methodName, value, options);
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options)
-        {
-            SendMessageUpwards(methodName, null, options);
         }
 
         // A path ("a/b/c", "/root/b" for a root) or a plain name; active objects only.

@@ -96,11 +96,6 @@ namespace UnityEngine
             return GetKeyDown(Name(key));
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return GetKeyUp(Name(key));
-        }
-
         public static bool GetMouseButton(int button)
         {
             return GetKey("mouse " + button);
@@ -120,11 +115,6 @@ namespace UnityEngine
         public static float GetAxisRaw(string axisName)
         {
             return axes.TryGetValue(axisName, out var value) ? value : 0f;
-        }
-
-        public static float GetAxis(string axisName)
-        {
-            return GetAxisRaw(axisName);
         }
 
         public static Vector3 mousePosition { get; set; }

@@ -67,8 +67,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
 		public static Matrix4x4 identity
 		{
 			get
@@ -80,65 +78,6 @@ namespace UnityEngine
 				m.m33 = 1f;
 				return m;
 			}
-		}
-
-		public bool isIdentity { get { return this == identity; } }
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-					for (int c = 0; c < 4; c++)
-						t[r, c] = this[c, r];
-				return t;
-			}
-		}
-
-		public Matrix4x4 inverse { get { return Inverse(this); } }
-
-		public static Matrix4x4 Inverse(Matrix4x4 m)
-		{
-			// Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.
-			float[,] a = new float[4, 8];
-			for (int r = 0; r < 4; r++)
-			{
-				for (int c = 0; c < 4; c++)
-					a[r, c] = m[r, c];
-				a[r, r + 4] = 1f;
-			}
-			for (int col = 0; col < 4; col++)
-			{
-				int pivot = col;
-				for (int r = col + 1; r < 4; r++)
-					if (Math.Abs(a[r, col]) > Math.Abs(a[pivot, col]))
-						pivot = r;
-				if (a[pivot, col] == 0f)
-					return zero;
-				for (int c = 0; c < 8; c++)
-				{
-					float tmp = a[col, c];
-					a[col, c] = a[pivot, c];
-					a[pivot, c] = tmp;
-				}
-				float p = a[col, col];
-				for (int c = 0; c < 8; c++)
-					a[col, c] /= p;
-				for (int r = 0; r < 4; r++)
-				{
-					if (r == col)
-						continue;
-					float f = a[r, col];
-					for (int c = 0; c < 8; c++)
-						a[r, c] -= f * a[col, c];
-				}
-			}
-			Matrix4x4 result = new Matrix4x4();
-			for (int r = 0; r < 4; r++)
-				for (int c = 0; c < 4; c++)
-					result[r, c] = a[r, c + 4];
-			return result;
 		}
 
 		public static Matrix4x4 Translate(Vector3 vector)
@@ -183,35 +122,6 @@ namespace UnityEngine
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			return Translate(pos) * Rotate(q) * Scale(s);
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
-		}
-
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			Vector3 r = MultiplyPoint3x4(v);
-			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-			w = 1f / w;
-			return new Vector3(r.x * w, r.y * w, r.z * w);
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z + m03,
-				m10 * v.x + m11 * v.y + m12 * v.z + m13,
-				m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)

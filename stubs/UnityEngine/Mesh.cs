@@ -9,18 +9,11 @@ namespace UnityEngine
         Vector2[] uvArray = new Vector2[0];
         Color32[] colorArray = new Color32[0];
         int[] triangleArray = new int[0];
-        // The filter whose own copy this is, if any.
-        internal MeshFilter instanceFor;
 
         public Vector3[] vertices
         {
             get { return (Vector3[])vertexArray.Clone(); }
             set { vertexArray = (Vector3[])value.Clone(); }
-        }
-
-        public int vertexCount
-        {
-            get { return vertexArray.Length; }
         }
 
         // Setting the triangles also recalculates the bounds.
@@ -50,12 +43,6 @@ namespace UnityEngine
         {
             get { return (Color32[])colorArray.Clone(); }
             set { colorArray = (Color32[])value.Clone(); }
-        }
-
-        public Color[] colors
-        {
-            get { return System.Array.ConvertAll(colorArray, c => (Color)c); }
-            set { colorArray = System.Array.ConvertAll(value, c => (Color32)c); }
         }
 
         public Bounds bounds { get; set; }
@@ -98,13 +85,6 @@ namespace UnityEngine
             for (int i = 0; i < sums.Length; i++)
                 sums[i] = sums[i].normalized;
             normalArray = sums;
-        }
-
-        internal Mesh Copy()
-        {
-            var copy = (Mesh)MemberwiseClone();
-            copy.name = name + " Instance";
-            return copy;
         }
 
         // The box around the points, moved into world space by the transform when one is given.

@@ -85,11 +85,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public static void Destroy(GameObject gameObject)
-        {
-            Object.Destroy(gameObject);
-        }
-
         // Buffered RPCs would only reach peers that join later, and none do: nothing to remove.
         public static void RemoveRPCs(NetworkViewID viewID)
         {

@@ -99,10 +99,5 @@ namespace UnityEngine
         {
             return EngineLoop.AllObjects(false).OfType<T>().ToArray();
         }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return EngineLoop.AllObjects(false).OfType<T>().FirstOrDefault();
-        }
     }
 }

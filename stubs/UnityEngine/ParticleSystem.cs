@@ -71,12 +71,6 @@ namespace UnityEngine
             }
         }
 
-        public void Stop(bool withChildren = true)
-        {
-            foreach (var system in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
-                system.isPlaying = false;
-        }
-
         // Alive while playing or holding particles.
         public bool IsAlive(bool withChildren = true)
         {

@@ -21,20 +21,5 @@ namespace UnityEngine
         public float distance { get; }
 
         public float fraction { get; }
-
-        public Rigidbody2D rigidbody
-        {
-            get { return collider != null ? collider.attachedRigidbody : null; }
-        }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
-
-        public static implicit operator bool(RaycastHit2D hit)
-        {
-            return hit.collider != null;
-        }
     }
 }

@@ -23,12 +23,6 @@ namespace UnityEngine
             set { m_Materials = new[] { value }; }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = (Material[])value.Clone(); }
-        }
-
         // Reading gives this renderer its own copy of the shared material first, as in the engine.
         public Material material
         {
@@ -45,11 +39,6 @@ namespace UnityEngine
                 if (value != null)
                     value.instanceFor = this;
             }
-        }
-
-        public virtual Bounds bounds
-        {
-            get { return new Bounds(transform.position, Vector3.zero); }
         }
     }
 }

@@ -25,11 +25,6 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
-        public static float unscaledTime
-        {
-            get { return (float)unscaledNow; }
-        }
-
         public static float unscaledDeltaTime
         {
             get { return unscaledDelta; }

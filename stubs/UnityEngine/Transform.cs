@@ -54,16 +54,6 @@ namespace UnityEngine
             get { return rotation * Vector3.right; }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -71,11 +61,6 @@ namespace UnityEngine
                 var local = Matrix4x4.TRS(localPosition, localRotation, localScale);
                 return parentValue is null ? local : parentValue.localToWorldMatrix * local;
             }
-        }
-
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get { return localToWorldMatrix.inverse; }
         }
 
         public Vector3 TransformPoint(Vector3 position)
@@ -102,16 +87,6 @@ namespace UnityEngine
             if (!(parentValue is null))
                 vector = parentValue.InverseTransformVector(vector);
             return Unscale(Quaternion.Inverse(localRotation) * vector);
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
         }
 
         Vector3 Unscale(Vector3 v)
@@ -168,20 +143,6 @@ namespace UnityEngine
             parentValue?.children.Remove(this);
             parentValue = parent;
             parent?.children.Add(this);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var child in children.ToArray())
-                child.SetParent(null);
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; !(t is null); t = t.parentValue)
-                if (ReferenceEquals(t, parent))
-                    return true;
-            return false;
         }
 
         public int childCount

@@ -9,15 +9,14 @@ public class tk2dTextMesh : MonoBehaviour
 	[SerializeField] private string _text = "";
 	[SerializeField] private Color _color = Color.white;
 	[SerializeField] private Vector3 _scale = Vector3.one;
+	// Characters a line holds; 0 wraps nothing.
 	[SerializeField] private int _wordWrapWidth;
 
 	public string text { get { return _text; } set { _text = value; } }
 	public Color color { get { return _color; } set { _color = value; } }
 	public Vector3 scale { get { return _scale; } set { _scale = value; } }
-	// Characters a line holds; 0 wraps nothing.
-	public int wordWrapWidth { get { return _wordWrapWidth; } set { _wordWrapWidth = value; } }
 
-	// Breaks lines between words so that none is longer than wordWrapWidth (a longer word keeps a line to itself).
+	// Breaks lines between words so that none is longer than _wordWrapWidth (a longer word keeps a line to itself).
 	public string FormatText(string unformattedString)
 	{
 		if (_wordWrapWidth <= 0)
