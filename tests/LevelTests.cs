@@ -147,7 +147,7 @@ public class LevelTests : GameTest
         Assert.Equal(3, LevelLoader.PlayerCount);
         Assert.Equal(new[] { 0, 1, 2 }, players.Select(p => p.PlayerIndex));
         Assert.Equal(teams, string.Join(",", players.Select(p => p.TeamIndex)));
-        var avatarXs = players.Select(p => Mathf.Round(p.Avatar.transform.position.x)).ToArray();
+        var avatarXs = players.Select(p => Mathf.RoundToInt(p.Avatar.transform.position.x)).ToArray();
         // The campaign keeps the points' order (players beyond the points share the last); versus shuffles them.
         if (xs != null)
             Assert.Equal(xs, string.Join(",", avatarXs));

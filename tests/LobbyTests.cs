@@ -146,17 +146,10 @@ public class LobbyTests : GameTest
         Assert.Equal(2, ControlAssignment.PlayerCount());
     }
 
-    // The pixel at which the camera (the main one if none is given) sees a point of the world.
-    internal static Vector3 ScreenPoint(Vector3 world, Camera camera = null)
-    {
-        var viewport = (camera ?? Camera.main).WorldToViewportPoint(world);
-        return new Vector3(viewport.x * UnityEngine.Screen.width, viewport.y * UnityEngine.Screen.height, 0);
-    }
-
     // The left mouse button pressed (or released) at that point of the world; the engine sees it on the next frame.
     internal static void Mouse(Vector3 world, bool down)
     {
-        Input.mousePosition = ScreenPoint(world);
+        Input.mousePosition = ScreenPoint(Camera.main, world);
         Input.SetKey("mouse 0", down);
     }
 
@@ -168,7 +161,7 @@ public class LobbyTests : GameTest
         EngineLoop.Step(60);
         Mouse(button.transform.position, true);
         EngineLoop.Step();
-        Input.mousePosition = ScreenPoint(new Vector3(0.5f, 1, 0));
+        Input.mousePosition = ScreenPoint(Camera.main, new Vector3(0.5f, 1, 0));
         EngineLoop.Step(2);
         Assert.Equal(0.5f, button.transform.position.x, 3);
         Assert.Equal(DragTargetColor, assignment.playerHeadings[2].color);
