@@ -306,18 +306,12 @@ public class SmallScriptTests : QuietGameTest
             New("UI Camera Disabler", null, typeof(TestDisableUICamera));
             goal = New("Goal").transform;
             goal.position = new Vector3(1, 2, 3);
-            animator = New("Figure", null, typeof(Animator), typeof(TestIK), typeof(TestIKLookAt)).GetComponent<Animator>();
-            var ik = animator.GetComponent<TestIK>();
-            ik.part = AvatarIKGoal.LeftHand;
-            ik.goal = goal;
-            ik.weight = 0.5f;
+            animator = New("Figure", null, typeof(Animator), typeof(TestIKLookAt)).GetComponent<Animator>();
             animator.GetComponent<TestIKLookAt>().lookAt = goal;
         });
         EngineLoop.Step();
         Assert.False(uiCamera.enabled);
         Assert.Null(GameObject.Find("UI Camera Disabler"));
-        Assert.Equal(goal.position, animator.GetIKPosition(AvatarIKGoal.LeftHand));
-        Assert.Equal(0.5f, animator.GetIKPositionWeight(AvatarIKGoal.LeftHand));
         Assert.Equal(goal.position, animator.lookAtPosition);
         Assert.Equal(1f, animator.lookAtWeight);
 

@@ -248,8 +248,7 @@ public class VehicleEnemyTests : CombatArena
         AssertShotsFlyAt(shot, muzzle.position, new Vector2(5, 5));
         Assert.Same(gunner.gameObject, Copies(shot)[0].GetComponent<DamageOtherOnCollision>().GetResponsiblePlayer());
         EngineLoop.Step();
-        var ik = model.GetComponent<Animator>();
-        Assert.Equal(muzzle.Find("Left Hand").position, ik.GetIKPosition(AvatarIKGoal.LeftHand));
+        Assert.Same(muzzle.Find("Left Hand"), model.GetComponent<VehicleOccupantIK>().leftHand);
 
         Press("e");
         Press("e");

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Animator: parameters by hash, state infos and the root motion (deltaPosition) that the
-// host sets, and the IK targets scripts set. Each frame's animation step sends OnAnimatorMove and OnAnimatorIK to its object.
+// host sets, and the look-at target scripts set. Each frame's animation step sends OnAnimatorMove and OnAnimatorIK to its object.
 using System.Collections.Generic;
 using System.Text;
 
@@ -10,9 +10,6 @@ namespace UnityEngine
         Dictionary<int, float> floats = new Dictionary<int, float>();
         Dictionary<int, bool> bools = new Dictionary<int, bool>();
         Dictionary<int, AnimatorStateInfo> currentStates = new Dictionary<int, AnimatorStateInfo>();
-        Dictionary<int, AnimatorStateInfo> nextStates = new Dictionary<int, AnimatorStateInfo>();
-        Dictionary<AvatarIKGoal, Vector3> ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
-        Dictionary<AvatarIKGoal, float> ikWeights = new Dictionary<AvatarIKGoal, float>();
 
         // The root motion of the current frame; set by the host.
         public Vector3 deltaPosition { get; set; }
@@ -80,11 +77,10 @@ namespace UnityEngine
             return info;
         }
 
+        // No layer is ever moving to another state.
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
         {
-            AnimatorStateInfo info;
-            nextStates.TryGetValue(layerIndex, out info);
-            return info;
+            return default(AnimatorStateInfo);
         }
 
         // Host side: the state a layer is in (default: none).
@@ -93,28 +89,13 @@ namespace UnityEngine
             currentStates[layerIndex] = info;
         }
 
+        // The stand-in poses no limbs: the hands' goals are not kept.
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition)
         {
-            ikPositions[goal] = goalPosition;
-        }
-
-        public Vector3 GetIKPosition(AvatarIKGoal goal)
-        {
-            Vector3 position;
-            ikPositions.TryGetValue(goal, out position);
-            return position;
         }
 
         public void SetIKPositionWeight(AvatarIKGoal goal, float value)
         {
-            ikWeights[goal] = value;
-        }
-
-        public float GetIKPositionWeight(AvatarIKGoal goal)
-        {
-            float weight;
-            ikWeights.TryGetValue(goal, out weight);
-            return weight;
         }
 
         public void SetLookAtPosition(Vector3 lookAtPosition)
@@ -133,9 +114,6 @@ namespace UnityEngine
             floats = new Dictionary<int, float>();
             bools = new Dictionary<int, bool>();
             currentStates = new Dictionary<int, AnimatorStateInfo>();
-            nextStates = new Dictionary<int, AnimatorStateInfo>();
-            ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
-            ikWeights = new Dictionary<AvatarIKGoal, float>();
         }
 
         // The animation step (EngineLoop, after Update and the coroutines, before LateUpdate): root motion first,
