@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DarkTonic.MasterAudio;
@@ -7,8 +8,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Scenes for the combat, vehicle and enemy tests.
-// The stand-in has no collision response, so gravity is off unless a test needs it: characters stay where put.
+// Scenes for the combat, vehicle and enemy tests; where contacts or triggers matter, frames are stepped by the host.
+// Only static colliders hold bodies up, so gravity is off unless a test needs it: characters stay where put.
 // Script errors are logged to standard error, which is caught here so that a test can check that none came.
 public abstract class CombatArena : GameTest, IDisposable
 {
@@ -65,33 +66,14 @@ public abstract class CombatArena : GameTest, IDisposable
         typeof(LevelLoader).GetProperty("PlayerCount").SetValue(null, players);
     }
 
-    // The permanent system's parts a level uses (keyboard processors, prompts, player info, goals), the main camera
-    // and the network pool.
+    // The start's permanent system with the goals, the main camera and the network pool.
     protected static void Scene(Action more = null)
     {
         EngineLoop.Build(() =>
         {
-            var root = New("Permanent System", null, typeof(NetworkView), typeof(Goals), typeof(MouseCursorManager)).transform;
-            var input = New("Input", root).transform;
-            var prompt = New("Enter Vehicle", New("Offset", New("Non-Touch Control Prompts", input).transform).transform, typeof(ControlPrompt)).transform;
-            New("KeyboardAndMouseProcessor", prompt);
-            New("XboxishGamepadProcessor", prompt);
-            New("Keyboard And Mouse", input, typeof(KeyboardAndMouseCharacterInput), typeof(KeyboardAndMouseCarInput), typeof(KeyboardAndMousePassengerInput),
-                typeof(KeyboardAndMouseHelicopterInput), typeof(KeyboardAndMouseHelicopterGunnerInput));
-            var info = New("Player Info", root).transform;
-            for (int i = 1; i <= 4; i++)
-            {
-                var panel = New("Player " + i, info, typeof(HealthUI), typeof(VersusScoreUI), typeof(WeaponIndicatorUI));
-                var health = panel.GetComponent<HealthUI>();
-                health.bar = New("Bar", panel.transform).transform;
-                health.livesLabel = Add<tk2dTextMesh>("Lives", panel.transform);
-                health.colorSwatch = Add<tk2dSprite>("Swatch", panel.transform);
-                panel.GetComponent<VersusScoreUI>().label = Add<tk2dTextMesh>("Score", panel.transform);
-                panel.GetComponent<WeaponIndicatorUI>().label = Add<tk2dTextMesh>("Weapon", panel.transform);
-                panel.SetActive(false);
-            }
-            var camera = Add<Camera>("Main Camera", null, new Vector3(0, 0, -20));
-            camera.gameObject.tag = "MainCamera";
+            Scenes.PermanentSystem();
+            GameObject.Find("/" + PermanentSystemLoader.PermanentSystemSceneName).AddComponent<Goals>();
+            Scenes.MainCamera(new Vector3(0, 0, -20));
             New("Network Pool", null, typeof(NetworkView), typeof(NetworkPool));
             more?.Invoke();
         });
@@ -105,7 +87,8 @@ public abstract class CombatArena : GameTest, IDisposable
     {
         var go = (GameObject)Object.Instantiate(playerPrefab, at, Quaternion.identity);
         var player = go.GetComponent<Player>();
-        player.SetPlayerDetails(index, LevelLoader.Mode == GameMode.Versus ? index : 0, new CharacterColors(bodyColors[index], Color.gray, Color.black));
+        int team = LevelLoader.Mode == GameMode.Versus ? index : LevelLoader.Mode == GameMode.TeamVersus ? LobbyTeams.TeamIndexForPlayer(index) : 0;
+        player.SetPlayerDetails(index, team, new CharacterColors(bodyColors[index], Color.gray, Color.black));
         var km = Utility.PermanentSystem.Find("Input/Keyboard And Mouse");
         if (keyboard)
         {
@@ -223,11 +206,11 @@ public abstract class CombatArena : GameTest, IDisposable
         EngineLoop.Step();
     }
 
-    // What the engine sends when a projectile (or a character) touches the other's collider.
-    protected static void Collide(GameObject receiver, Component other, Vector2 normal = default)
+    // Frames stepped by the host, which gives the contacts and triggers.
+    protected static void Steps(int frames)
     {
-        receiver.SendMessage("OnCollisionEnter2D", new Collision2D(other.GetComponent<Collider2D>(),
-            new[] { new ContactPoint2D(receiver.transform.position, normal) }));
+        for (int i = 0; i < frames; i++)
+            Host.Step();
     }
 }
 
@@ -268,67 +251,86 @@ public class CombatTests : CombatArena
     [Fact]
     public void AHitDamagesWhatHasHealthAndCountsDamageAndFragsForTheShooterUnlessItAwardsNoScore()
     {
-        Level(GameMode.Versus, players: 2);
-        GameObject crate = null, ghost = null;
+        // Player 0 fires from inside itself past its teammate (player 2) into player 1, then into a crate and a ghost.
+        Level(GameMode.TeamVersus, players: 3);
+        GameObject crate = null;
         Scene(() =>
         {
-            crate = New("Crate", null, typeof(BoxCollider2D), typeof(Health), typeof(DamagingDoesNotAwardScore));
-            ghost = New("Ghost", null, typeof(BoxCollider2D), typeof(DontExplodeOnCollisionWithMe));
+            crate = Scenes.Block("Crate", new Vector2(-4, 1.2f), Vector2.one);
+            crate.AddComponent<Health>();
+            crate.AddComponent<DamagingDoesNotAwardScore>();
+            Scenes.Block("Ghost", new Vector2(-3, -1.8f), Vector2.one).AddComponent<DontExplodeOnCollisionWithMe>();
         });
         var avatar = Avatar("Machine Gun");
         var shotPrefab = Launcher(avatar.transform, "Machine Gun").prefab;
         shotPrefab.GetComponent<DamageOtherOnCollision>().damage = 60;
         var shooter = Spawn(PlayerPrefab(avatar), 0, Vector3.zero);
-        var victim = Spawn(PlayerPrefab(avatar), 1, new Vector3(5, 0, 0), keyboard: false);
+        var teammate = Spawn(PlayerPrefab(avatar), 2, new Vector3(3, 0, 0), keyboard: false);
+        var victim = Spawn(PlayerPrefab(avatar), 1, new Vector3(6, 0, 0), keyboard: false);
         EngineLoop.Step(2);
-        AimAt(new Vector2(5, 1));
-        Input.SetKey("mouse 0", true);
-        EngineLoop.Step(50);
-        Input.SetKey("mouse 0", false);
-        var shots = Copies(shotPrefab);
-        Assert.Equal(4, shots.Length);
         var score = shooter.GetComponent<PlayerScore>();
         var health = victim.Avatar.GetComponent<Health>();
+        GameObject Fire(Vector2 at)
+        {
+            AimAt(at);
+            Host.Step();
+            Input.SetKey("mouse 0", true);
+            Steps(2);
+            Input.SetKey("mouse 0", false);
+            var shot = Copies(shotPrefab).Single(s => s.activeSelf);
+            Steps(20);
+            return shot;
+        }
 
-        // Touching twice in one step damages once.
-        Collide(shots[0], victim.Avatar);
-        Collide(shots[0], victim.Avatar);
+        // The shot touches the victim's box and top circle in one step but damages once.
+        var first = Fire(new Vector2(6, 1.2f));
         Assert.Equal(40f, health.Remaining);
         Assert.Equal(60f, score.DamageDealt);
         Assert.Equal(0, score.Frags);
+        Assert.False(first.activeSelf);
         // Only the damage the victim had left counts.
-        Collide(shots[1], victim.Avatar);
+        Fire(new Vector2(6, 1.2f));
         Assert.True(health.IsExhausted);
         Assert.Equal(100f, score.DamageDealt);
         Assert.Equal(1, score.Frags);
         Assert.Equal(1, score.FragsAgainst(1));
         Assert.Equal(0, victim.GetComponent<PlayerScore>().Frags);
-        Collide(shots[2], crate.transform);
+        Assert.Equal(100f, teammate.Avatar.GetComponent<Health>().Remaining);
+        Assert.False(Fire(new Vector2(-4, 1.2f)).activeSelf);
         Assert.Equal(40f, crate.GetComponent<Health>().Remaining);
         Assert.Equal(100f, score.DamageDealt);
-        Collide(shots[3], ghost.transform);
-        EngineLoop.Step(2);
-        Assert.Equal(new[] { false, false, false, true }, shots.Select(s => s.activeSelf));
+        Assert.True(Fire(new Vector2(-3, -1.8f)).activeSelf);
         NoErrors();
+    }
+
+    // A kill zone: a trigger on a kinematic body (one that could move), so that static colliders in it enter it too.
+    static GameObject Pit(Vector2 at, Vector2 size)
+    {
+        var pit = Scenes.Block("Pit", at, size);
+        pit.GetComponent<BoxCollider2D>().isTrigger = true;
+        pit.AddComponent<Rigidbody2D>().isKinematic = true;
+        pit.AddComponent<DamageOtherOnTriggerEnter>();
+        return pit;
     }
 
     [Fact]
     public void AKillZoneKillsWhatFallsInAndCountsASelfFragForItsPlayer()
     {
+        // The avatar's three colliders fall into the pit one after another; the rock lies in it.
         Level(GameMode.Versus, players: 3);
-        DamageOtherOnTriggerEnter pit = null;
-        GameObject rock = null;
         Scene(() =>
         {
-            pit = Add<DamageOtherOnTriggerEnter>("Pit");
-            rock = New("Rock", null, typeof(BoxCollider2D));
+            Pit(new Vector2(0, -5), new Vector2(6, 4));
+            Scenes.Block("Rock", new Vector2(2, -6), Vector2.one);
         });
+        Physics2D.gravity = new Vector2(0, -9.81f);
         var player = Spawn(PlayerPrefab(Avatar("Machine Gun")), 2, Vector3.zero);
-        EngineLoop.Step(2);
-        pit.SendMessage("OnTriggerEnter2D", rock.GetComponent<Collider2D>());
-        for (int i = 0; i < 2; i++)
-            pit.SendMessage("OnTriggerEnter2D", player.Avatar.GetComponent<Collider2D>());
-        Assert.True(player.Avatar.GetComponent<Health>().IsExhausted);
+        Host.Step();
+        var health = player.Avatar.GetComponent<Health>();
+        Steps(20);
+        Assert.False(health.IsExhausted);
+        Steps(30);
+        Assert.True(health.IsExhausted);
         var score = player.GetComponent<PlayerScore>();
         Assert.Equal(-1, score.Frags);
         Assert.Equal(-1, score.FragsAgainst(2));
@@ -338,31 +340,35 @@ public class CombatTests : CombatArena
     [Fact]
     public void InCoopALifeRefillsHealthAndRespawnsThePlayerAtItsOlderSafePlaceUntilNoneIsLeft()
     {
-        DamageOtherOnTriggerEnter pit = null;
-        BoxCollider2D ground = null, lava = null;
+        // The player walks right along the ground (to x = 3), down onto lava, off its end into the pit.
         Scene(() =>
         {
-            pit = Add<DamageOtherOnTriggerEnter>("Pit");
-            ground = Add<BoxCollider2D>("Ground");
-            lava = Add<BoxCollider2D>("Lava");
-            lava.gameObject.tag = "Unsafe Ground";
+            Scenes.Block("Ground", new Vector2(-1, -1), new Vector2(8, 2));
+            Scenes.Block("Lava", new Vector2(7, -2), new Vector2(8, 2)).tag = "Unsafe Ground";
+            Pit(new Vector2(19, -5), new Vector2(16, 4));
         });
-        var player = Spawn(PlayerPrefab(Avatar("Machine Gun"), lives: true), 0, Vector3.zero);
-        EngineLoop.Step(2);
+        Physics2D.gravity = new Vector2(0, -9.81f);
+        var player = Spawn(PlayerPrefab(Avatar("Machine Gun"), lives: true), 0, new Vector3(0, 0.4f, 0));
+        Steps(5);
         var avatar = player.Avatar.transform;
-        foreach (var (x, floor) in new[] { (2f, ground), (4f, ground), (6f, lava) })
+        var lives = player.GetComponent<Lives>();
+        var path = new List<Vector2>();
+        Input.SetKey("d", true);
+        while (lives.Remaining > 0 && path.Count < 100)
         {
-            avatar.position = new Vector3(x, 0, 0);
-            Collide(avatar.gameObject, floor, Vector2.up);
+            path.Add(avatar.position);
+            Host.Step();
         }
-        avatar.position = new Vector3(8, -10, 0);
-        pit.SendMessage("OnTriggerEnter2D", avatar.GetComponent<Collider2D>());
         var health = avatar.GetComponent<Health>();
         Assert.Equal(100f, health.Remaining);
-        Assert.Equal(0, player.GetComponent<Lives>().Remaining);
-        Assert.Equal(new Vector2(2, 0), (Vector2)avatar.position);
+        Assert.Equal(0, lives.Remaining);
+        // Back at a place it passed, and a step later it still stood on the ground (at y = 0.4 on its bottom circle;
+        // on the lava it stands at -0.6): the older of its last two safe places.
+        int at = path.IndexOf(avatar.position);
+        Assert.True(at >= 0);
+        Assert.Equal(0.4f, path[at + 1].y, 3);
         Assert.Equal(0, player.GetComponent<PlayerScore>().Frags);
-        pit.SendMessage("OnTriggerEnter2D", avatar.GetComponent<Collider2D>());
+        Steps(80);
         Assert.True(health.IsExhausted);
         NoErrors();
     }
@@ -407,6 +413,12 @@ public class CombatTests : CombatArena
         Assert.False(barrel.activeSelf);
         Assert.False(effect.activeSelf);
         Assert.Equal(HideFlags.None, sign.hideFlags);
+        // Reused, the effect plays as long again.
+        Assert.Same(effect, NetworkPool.Spawn(blast, Vector3.zero, Quaternion.identity));
+        EngineLoop.Step(25);
+        Assert.True(effect.activeSelf);
+        EngineLoop.Step(10);
+        Assert.False(effect.activeSelf);
         NoErrors();
     }
 
@@ -517,8 +529,10 @@ public class CombatTests : CombatArena
         Scene(() => target = New("Target", null, typeof(BoxCollider2D), typeof(Health)));
         var prefab = Shot("Shell");
         prefab.AddComponent<DamageOtherOnCollisionDifficultyModifier>().amount = "x2";
-        var shell = NetworkPool.Spawn(prefab, Vector3.zero, Quaternion.identity);
-        Collide(shell, target.transform);
+        // The shell flies right into the target.
+        target.transform.position = new Vector3(3, 0, 0);
+        NetworkPool.Spawn(prefab, Vector3.zero, Quaternion.identity);
+        Steps(10);
         Assert.Equal(remaining, target.GetComponent<Health>().Remaining);
     }
 

@@ -186,12 +186,17 @@ public class VehicleEnemyTests : CombatArena
         Assert.Equal(Color.blue, fuselage.color);
         Assert.Equal(alone ? Color.blue : Color.white, gunSprite.color);
 
+        // Its gun fires from inside it; the shots pass through their team's vehicle.
+        heli.AddComponent<BoxCollider2D>().size = new Vector2(8, 2);
         AimAt(new Vector2(-2, 7));
-        Hold(20, "mouse 0");
+        Input.SetKey("mouse 0", true);
+        Steps(20);
+        Input.SetKey("mouse 0", false);
         if (alone)
             AssertShotsFlyAt(shot, new Vector2(1, 0), new Vector2(-2, 7));
         else
             Assert.Empty(Copies(shot));
+        Assert.Equal(100f, heli.GetComponent<Health>().Remaining);
         Hold(25, "w", "d");
         var body = heli.GetComponent<Rigidbody2D>();
         Assert.InRange(body.velocity.x, 3.5f, 5f);
@@ -291,41 +296,47 @@ public class VehicleEnemyTests : CombatArena
     [Fact]
     public void AnEnemyRisesWhenAPlayerComesNearThenFiresAtTheNearestPlayerAwardingNobody()
     {
+        // The enemy's trigger reaches left to x = 0, where a car stands above the ground and the near player walks in.
         var prefab = Enemy("Laser");
         var ai = prefab.transform.Find("AI").gameObject;
         var emerge = ai.AddComponent<Emerge>();
         emerge.unsubsumeOnCompletion = new SubsumableBehavior[0];
         emerge.enableOnCompletion = new MonoBehaviour[] { ai.AddComponent<LogTargeterTargets>() };
-        New("Trigger", ai.transform, typeof(BoxCollider2D), typeof(TriggeredByAnyPlayer));
-        GameObject enemy = null, car = null;
+        var trigger = Add<BoxCollider2D>("Trigger", ai.transform, new Vector3(0, 1, 0));
+        trigger.isTrigger = true;
+        trigger.size = new Vector2(20, 4);
+        trigger.gameObject.AddComponent<TriggeredByAnyPlayer>();
+        // The muzzle ahead of the enemy's body, so that its shots leave it; one shot in the time watched.
+        var laser = Launcher(prefab.transform, "Laser");
+        laser.transform.localPosition = new Vector3(0, 0, 1);
+        laser.fireInterval = 2;
+        var shot = laser.prefab;
+        shot.GetComponent<CircleCollider2D>().radius = 0.1f;
+        GameObject enemy = null;
         Scene(() =>
         {
+            Ground(-0.4f);
             enemy = (GameObject)Object.Instantiate(prefab, new Vector3(10, 0, 0), Quaternion.identity);
-            car = New("Car", null, typeof(BoxCollider2D), typeof(ControlSlot));
+            New("Car", null, typeof(BoxCollider2D), typeof(ControlSlot)).transform.position = new Vector3(1, 3, 0);
         });
         var near = Player(0, new Vector3(-2, 0, 0));
         var far = Player(1, new Vector3(-6, 3, 0), keyboard: false);
-        var trigger = enemy.transform.Find("AI/Trigger");
-        var shot = Launcher(prefab.transform, "Laser").prefab;
-        EngineLoop.Step(30);
-        trigger.SendMessage("OnTriggerEnter2D", car.GetComponent<Collider2D>());
-        EngineLoop.Step(60);
+        Steps(60);
         Assert.Equal(0f, enemy.transform.position.z);
         Assert.Equal(25, enemy.layer);
         Assert.Empty(Copies(shot));
         Assert.DoesNotContain("Targets:", log.ToString());
 
-        trigger.SendMessage("OnTriggerEnter2D", near.Avatar.GetComponent<Collider2D>());
-        EngineLoop.Step(90);
+        Input.SetKey("d", true);
+        Steps(10);
+        Input.SetKey("d", false);
+        Steps(90);
         Assert.Equal(-0.1f, enemy.transform.position.z, 3);
         Assert.Equal(0, enemy.layer);
         Assert.InRange(enemy.transform.position.x, 2f, 7f);
         var input = enemy.GetComponentInChildren<EnemyCharacterInput>();
         Assert.Equal((Vector2)(near.Avatar.transform.position - input.transform.position), input.RelativeAim.Value);
         Assert.Contains("Targets: Avatar(Clone), Avatar(Clone)", log.ToString());
-        var shots = Copies(shot);
-        Assert.NotEmpty(shots);
-        Collide(shots[0], near.Avatar);
         Assert.Equal(90f, near.Avatar.GetComponent<Health>().Remaining);
         Assert.Equal(0f, near.GetComponent<PlayerScore>().DamageDealt + far.GetComponent<PlayerScore>().DamageDealt);
         NoErrors();
@@ -372,23 +383,27 @@ public class VehicleEnemyTests : CombatArena
     [Fact]
     public void TheLevelsEndDestroysTheEnemiesThatRegisteredButNotInactiveOnes()
     {
+        // The player walks right into the goal at x = 3.
         var prefab = Enemy("Laser");
-        GameObject goal = null, tank = null, turret = null, sleeper = null;
+        GameObject tank = null, turret = null, sleeper = null;
         Scene(() =>
         {
+            Ground(-0.4f);
             New("Destroyer", null, typeof(EndOfLevelEnemyDestroyer));
-            goal = New("Goal", null, typeof(BoxCollider2D), typeof(TriggeredByAnyPlayer), typeof(LevelComplete));
-            goal.GetComponent<LevelComplete>().toActivate = New("End");
+            var goal = Add<BoxCollider2D>("Goal", null, new Vector3(3, 1, 0));
+            goal.isTrigger = true;
+            goal.gameObject.AddComponent<TriggeredByAnyPlayer>();
+            goal.gameObject.AddComponent<LevelComplete>().toActivate = New("End");
             tank = (GameObject)Object.Instantiate(prefab, new Vector3(30, 0, 0), Quaternion.identity);
             sleeper = (GameObject)Object.Instantiate(prefab, new Vector3(40, 0, 0), Quaternion.identity);
             turret = New("Turret", null, typeof(Health));
             New("Gun", turret.transform, typeof(EnemyRegistrar));
         });
-        var player = Player(0, Vector3.zero);
+        Player(0, Vector3.zero);
         EngineLoop.Step(2);
         sleeper.SetActive(false);
-        goal.SendMessage("OnTriggerEnter2D", player.Avatar.GetComponent<Collider2D>());
-        EngineLoop.Step(2);
+        Input.SetKey("d", true);
+        Steps(20);
         Assert.True(tank == null);
         Assert.True(turret.GetComponent<Health>().IsExhausted);
         Assert.False(sleeper.GetComponent<Health>().IsExhausted);
