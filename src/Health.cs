@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Takes damage and raises [[Damaged]] with the amount taken and, once it reaches zero, [[Exhausted]].
-/// Linked to [[Lives]], it spends a life instead, refills and sends OnRespawned to its hierarchy.
+/// Linked to [[Lives]], it spends a life instead and stays exhausted, so further damage is ignored, until its next
+/// Update, which refills it and sends OnRespawned to its hierarchy.
 /// </summary>
 public class Health : MonoBehaviour
 {
@@ -21,6 +22,7 @@ public class Health : MonoBehaviour
     public bool IsAwake { get; private set; }
 
     private Lives lives;
+    private bool respawning;
 
     private void Awake()
     {
@@ -34,6 +36,15 @@ public class Health : MonoBehaviour
     private void OnSpawned()
     {
         Remaining = startingHealth;
+    }
+
+    private void Update()
+    {
+        if (!respawning)
+            return;
+        respawning = false;
+        Remaining = startingHealth;
+        BroadcastMessage("OnRespawned", SendMessageOptions.DontRequireReceiver);
     }
 
     public void LinkTo(Lives lives)
@@ -53,10 +64,7 @@ public class Health : MonoBehaviour
             return;
 
         if (lives != null && lives.Spend())
-        {
-            Remaining = startingHealth;
-            BroadcastMessage("OnRespawned", SendMessageOptions.DontRequireReceiver);
-        }
+            respawning = true;
         else if (Exhausted != null)
             Exhausted();
     }

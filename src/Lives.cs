@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A co-op player's spare lives. A [[Health]] linked to them spends one instead of being exhausted.
+/// A co-op player's spare lives. A [[Health]] linked to them spends one when exhausted and refills at its next Update.
 /// </summary>
 public class Lives : MonoBehaviour
 {

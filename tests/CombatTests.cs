@@ -101,12 +101,12 @@ public abstract class CombatArena : GameTest, IDisposable
         return player;
     }
 
-    protected static GameObject PlayerPrefab(GameObject avatar, bool lives = false)
+    protected static GameObject PlayerPrefab(GameObject avatar, int lives = 0)
     {
         var player = Prefab("Player", typeof(NetworkView), typeof(Player), typeof(PlayerScore), typeof(CharacterInput), typeof(CarInput),
             typeof(PassengerInput), typeof(HelicopterInput), typeof(HelicopterGunnerInput));
-        if (lives)
-            player.AddComponent<Lives>().startingLives = 1;
+        if (lives > 0)
+            player.AddComponent<Lives>().startingLives = lives;
         player.GetComponent<Player>().avatarPrefab = avatar;
         return player;
     }
@@ -340,36 +340,42 @@ public class CombatTests : CombatArena
     [Fact]
     public void InCoopALifeRefillsHealthAndRespawnsThePlayerAtItsOlderSafePlaceUntilNoneIsLeft()
     {
-        // The player walks right along the ground (to x = 3), down onto lava, off its end into the pit.
+        // The player walks right along the ground (to x = 3), down onto lava and into a kill zone standing on it,
+        // all its colliders at once: that costs one life, and the health stays exhausted until its next frame.
         Scene(() =>
         {
             Scenes.Block("Ground", new Vector2(-1, -1), new Vector2(8, 2));
             Scenes.Block("Lava", new Vector2(7, -2), new Vector2(8, 2)).tag = "Unsafe Ground";
-            Pit(new Vector2(19, -5), new Vector2(16, 4));
+            Pit(new Vector2(9, 0), new Vector2(2, 2));
         });
         Physics2D.gravity = new Vector2(0, -9.81f);
-        var player = Spawn(PlayerPrefab(Avatar("Machine Gun"), lives: true), 0, new Vector3(0, 0.4f, 0));
+        var player = Spawn(PlayerPrefab(Avatar("Machine Gun"), lives: 2), 0, new Vector3(0, 0.4f, 0));
         Steps(5);
         var avatar = player.Avatar.transform;
         var lives = player.GetComponent<Lives>();
         var path = new List<Vector2>();
         Input.SetKey("d", true);
-        while (lives.Remaining > 0 && path.Count < 100)
+        while (lives.Remaining == 2 && path.Count < 100)
         {
             path.Add(avatar.position);
             Host.Step();
         }
         var health = avatar.GetComponent<Health>();
+        Assert.Equal(1, lives.Remaining);
+        Assert.True(health.IsExhausted);
+        Assert.Equal(-1, player.GetComponent<PlayerScore>().Frags);
+        Host.Step();
         Assert.Equal(100f, health.Remaining);
-        Assert.Equal(0, lives.Remaining);
+        Assert.Equal(1, lives.Remaining);
         // Back at a place it passed, and a step later it still stood on the ground (at y = 0.4 on its bottom circle;
         // on the lava it stands at -0.6): the older of its last two safe places.
         int at = path.IndexOf(avatar.position);
         Assert.True(at >= 0);
         Assert.Equal(0.4f, path[at + 1].y, 3);
-        Assert.Equal(0, player.GetComponent<PlayerScore>().Frags);
-        Steps(80);
+        Steps(120);
+        Assert.Equal(0, lives.Remaining);
         Assert.True(health.IsExhausted);
+        Assert.Equal(-3, player.GetComponent<PlayerScore>().Frags);
         NoErrors();
     }
 

@@ -191,12 +191,14 @@ public class LevelTests : GameTest
         }
         avatar.transform.position = new Vector3(9, -20, 0);
 
+        // A life spent respawns the campaign's avatar at its next frame; the versus avatar is sent the message.
+        bool campaign = mode == GameMode.Campaign;
         var health = avatar.GetComponent<Health>();
         health.Damage(100);
-        avatar.BroadcastMessage("OnRespawned");
-        EngineLoop.Step();
+        if (!campaign)
+            avatar.BroadcastMessage("OnRespawned");
+        EngineLoop.Step(2);
 
-        bool campaign = mode == GameMode.Campaign;
         Assert.Equal(campaign, player.GetComponent<Lives>() != null);
         Assert.Equal(campaign ? 100 : 0, health.Remaining);
         Assert.Equal(campaign ? 1 : 0, Info("Player Info/Player 1/Bar").transform.localScale.x);
