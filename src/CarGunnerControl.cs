@@ -29,9 +29,11 @@ public class CarGunnerControl : MonoBehaviour, ControlSlot.EligibilityChecker
 		gunnerInput = player.GetComponent<HelicopterGunnerInput>();
 		gunnerInput.SetUsed(true);
 		projectileLauncherInput = gunnerInput;
-		// Runs before the weapon exists can throw; it needs Update to have built the launcher
-		// first.
-		projectileLauncher.Input = projectileLauncherInput;
+		// Before Update has built the weapon, the launcher takes the input once it is built.
+		if(projectileLauncher != null)
+		{
+			projectileLauncher.Input = projectileLauncherInput;
+		}
 
 		gunner.SetController(player);
 		gunner.enabled = true;
@@ -48,7 +50,10 @@ public class CarGunnerControl : MonoBehaviour, ControlSlot.EligibilityChecker
 		}
 		gunnerInput = null;
 		projectileLauncherInput = gunnerInput;
-		projectileLauncher.Input = projectileLauncherInput;
+		if(projectileLauncher != null)
+		{
+			projectileLauncher.Input = projectileLauncherInput;
+		}
 
 		gunner.enabled = false;
 	}
@@ -76,6 +81,7 @@ public class CarGunnerControl : MonoBehaviour, ControlSlot.EligibilityChecker
 			var pivots = CharacterControl2D.GetWeaponPivots(gunner);
 			weaponPivot = CharacterControl2D.SetUpNewWeapon(pivots, weaponName, out ik.leftHand, out ik.rightHand);
 			projectileLauncher = Utility.GetComponentInChildren<ProjectileLauncher>(weaponPivot, true);
+			projectileLauncher.Input = projectileLauncherInput;
 		}
 
 		if(gunnerInput != null)

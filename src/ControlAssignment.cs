@@ -180,13 +180,12 @@ public class ControlAssignment : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns the first slot that either holds local inputs or is not locked by another client, so
-	/// an empty unclaimed slot also qualifies. Returns -1 only when all four slots belong to other
-	/// clients.
+	/// Returns the first slot that holds local inputs and is not locked by another client, or -1
+	/// when there is none.
 	/// </summary>
 	private static int GetLocallyLoggedInPlayerIndex() {
 		for (int index = 0; index < 4; index++) {
-			if (allPlayerInputs[index].Count > 0 || !PlayerSlotAssignments.SlotAssignedToAnotherClient(index)) {
+			if (allPlayerInputs[index].Count > 0 && !PlayerSlotAssignments.SlotAssignedToAnotherClient(index)) {
 				return index;
 			}
 		}

@@ -98,8 +98,14 @@ public class ControlSlot : MonoBehaviour
 
 	private List<EligibilityChecker> eligibilityCheckers = new List<EligibilityChecker> (0);
 	void OnDestroy () {
-		if (controller != null)
-			GetNonExclusiveControlSlotsControlledBy (controller).Remove (this);
+		if (controller != null) {
+			ControlSlot currentControlSlot;
+			if (exclusive) {
+				if (controllers.TryGetValue (controller, out currentControlSlot) && currentControlSlot == this)
+					controllers.Remove (controller);
+			} else
+				GetNonExclusiveControlSlotsControlledBy (controller).Remove (this);
+		}
 	}
 
 	/// <summary>

@@ -105,6 +105,9 @@ public class DataManager : MonoBehaviour {
 					if (savedBytes.Length == 0)
 						return;
 					deserializer (new BinaryReader (new MemoryStream (savedBytes, false)));
+					// Saved games arrive after LoadAll has returned.
+					if (DataReloaded != null)
+						DataReloaded ();
 				});
 			});
 		} else {

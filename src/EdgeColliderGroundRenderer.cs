@@ -204,7 +204,11 @@ public class EdgeColliderGroundRenderer : MonoBehaviour, DestroyWhenNoLongerUsed
     private void OnDestroy()
     {
         if (rendererGameObject != null)
+        {
+            // The mesh made in Start is not destroyed with its object.
+            UnityEngine.Object.DestroyImmediate(rendererGameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(rendererGameObject);
+        }
 
         rendererGameObject = null;
     }

@@ -32,10 +32,11 @@ public class GroundTexturizer : MonoBehaviour {
 
         foreach (Vector2[] points in paths) {
             int count = points.Length;
-            for (int index = 0; index < count; index++) {
+            // A polygon's paths are closed loops; an edge collider's chain is open.
+            int edgeCount = paths.IndexOf(points) < pathCount ? count : count - 1;
+            for (int index = 0; index < edgeCount; index++) {
                 Vector2 ptA = points[index];
-                // The modulo pairs the last point with the first, so each path is treated as a
-                // closed loop.
+                // The modulo pairs the last point of a polygon path with the first.
                 Vector2 ptB = points[(index + 1) % count];
                 Vector2 tmp;
                 // Ordering the ends left to right lets pieces always be laid from ptA towards
@@ -81,8 +82,8 @@ public class GroundTexturizer : MonoBehaviour {
                     PiecePlacementSpec spec = specs[random.Next(specs.Length)];
                     GameObject piece = spec.prefab;
                     Vector3 position = Utility.NewVector3(ptA + line2 * repetition, piece.transform.localPosition.z);
-                    // The offset is half of the whole edge, not half of one piece.
-                    if (spec.centered) position += Utility.NewVector3(diff / 2, 0);
+                    // A centered piece is moved by half of one piece.
+                    if (spec.centered) position += Utility.NewVector3(line2 / 2, 0);
                     GameObject instance = (GameObject)Instantiate(piece, position, Quaternion.identity);
                     instance.transform.SetParent(parent, false);
                     instance.isStatic = true;

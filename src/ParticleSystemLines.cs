@@ -59,8 +59,9 @@ public class ParticleSystemLines : MonoBehaviour {
                 Vector2 offset = halfSize * new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
                 a1 -= offset;
                 a2 += offset;
-                lr.AddLineWithShadow(a1, a2, lineThickness, color, shadowZ);
-            } else {
+                if (lr != null)
+                    lr.AddLineWithShadow(a1, a2, lineThickness, color, shadowZ);
+            } else if (dr != null) {
                 dr.AddDotWithShadow(pos, lineThickness, color, shadowZ);
             }
         }

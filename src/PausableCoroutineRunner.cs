@@ -17,8 +17,8 @@ public class PausableCoroutineRunner : MonoBehaviour {
         pc.coroutine = coroutine;
         go.transform.parent = parent.transform;
         // OnEnable has already run during AddComponent, when coroutine was still null, so it is
-        // called again once the coroutine is set.
-        if (parent.gameObject.activeInHierarchy && parent.enabled)
+        // called again once the coroutine is set; the runner waits while the parent is disabled.
+        if (parent.gameObject.activeInHierarchy)
             pc.OnEnable();
     }
 
@@ -38,6 +38,7 @@ public class PausableCoroutineRunner : MonoBehaviour {
             }
         }
         coroutine = null;
+        Destroy(gameObject);
     }
 
     void OnEnable() {

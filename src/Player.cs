@@ -150,7 +150,7 @@ public class Player : MonoBehaviour {
 
     public GameObject avatarPrefab;
     NetworkView networkView;
-    int playerInfoPosition;
+    int playerInfoPosition = -1;
 
     void Awake() {
         networkView = GetComponent<NetworkView>();
@@ -178,6 +178,9 @@ public class Player : MonoBehaviour {
 
     void OnDisable() {
         activePlayers.Remove(this);
+        // Before SetUp the player has no panels to hide.
+        if (playerInfoPosition < 0)
+            return;
         var playerInfo = GetPlayerInfo();
         if (playerInfo != null) {
             playerInfo.SetActive(false);

@@ -266,7 +266,11 @@ public class PolygonColliderRenderer : MonoBehaviour, DestroyWhenNoLongerUsed.Us
     private void OnDestroy()
     {
         if (this.rendererGameObject != null)
+        {
+            // The mesh made in Start is not destroyed with its object.
+            UnityEngine.Object.DestroyImmediate(this.rendererGameObject.GetComponent<MeshFilter>().sharedMesh);
             UnityEngine.Object.DestroyImmediate(this.rendererGameObject);
+        }
         this.rendererGameObject = null;
     }
 

@@ -11,7 +11,7 @@ public class TestIKLookAt : MonoBehaviour
 		animator = GetComponent<Animator>();
 	}
 
-	void Update()
+	void OnAnimatorIK(int layerIndex)
 	{
 		animator.SetLookAtPosition(lookAt.position);
 		// Full weight turns the head fully toward lookAt.

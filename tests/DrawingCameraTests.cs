@@ -293,6 +293,8 @@ public class DrawingCameraTests : QuietGameTest
         var polygon = ground.GetComponent<PolygonCollider2D>();
         polygon.pathCount = 1;
         polygon.SetPath(0, new[] { new Vector2(0, 0), new Vector2(4, 0), new Vector2(4, 2), new Vector2(0, 4) });
+        // An open chain: its ends are not joined.
+        ground.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(10, 0), new Vector2(12, 1), new Vector2(14, 0) };
         var renderer = New("Renderer", ground.transform).AddComponent<PolygonColliderRenderer>();
         renderer.enabled = false;
         renderer.collider = polygon;
@@ -300,14 +302,16 @@ public class DrawingCameraTests : QuietGameTest
         texturizer.pieces = new[] {
             new GroundTexturizer.PieceDefinition { line = new Vector2(2, 0), specs = new[] { new GroundTexturizer.PiecePlacementSpec { prefab = EngineLoop.NewPrefab("Narrow") } } },
             new GroundTexturizer.PieceDefinition { line = new Vector2(4, 0), specs = new[] { new GroundTexturizer.PiecePlacementSpec { prefab = wide } } },
-            new GroundTexturizer.PieceDefinition { line = new Vector2(2, -1), specs = slopes.Select(p => new GroundTexturizer.PiecePlacementSpec { prefab = p }).ToArray() } };
+            new GroundTexturizer.PieceDefinition { line = new Vector2(2, -1), specs = slopes.Select(p => new GroundTexturizer.PiecePlacementSpec { prefab = p, centered = true }).ToArray() } };
         texturizer.Texturize();
 
-        // One wide piece on the bottom, two slopes on the top from its left end, none on the sides.
+        // One wide piece on the bottom, two slopes on the top centred on their halves, none on the sides; one slope
+        // on the chain.
         var pieces = ground.transform.Cast<Transform>().Where(t => t.name != "Renderer").ToArray();
-        Assert.Equal(3, pieces.Length);
+        Assert.Equal(4, pieces.Length);
         Near(new Vector3(0, 0, 0.5f), pieces.Single(p => p.name.StartsWith("Wide")).localPosition);
-        Assert.Equal(new[] { new Vector3(0, 4, 0), new Vector3(2, 3, 0) }, pieces.Where(p => p.name.StartsWith("Slope")).Select(p => p.localPosition).OrderBy(p => p.x));
+        Assert.Equal(new[] { new Vector3(1, 3.5f, 0), new Vector3(3, 2.5f, 0), new Vector3(13, 0.5f, 0) },
+            pieces.Where(p => p.name.StartsWith("Slope")).Select(p => p.localPosition).OrderBy(p => p.x));
         Assert.All(pieces, p => Assert.True(p.gameObject.isStatic));
         Assert.Null(ground.GetComponent<GroundTexturizer>());
         var outline = renderer.GetComponent<PolygonCollider2D>();

@@ -411,8 +411,8 @@ public class LevelTests : GameTest
         Assert.Single(Object.FindObjectsOfType<PlayerSlotAssignments>());
     }
 
-    // A pausable coroutine (here logging every half second) holds while its component is disabled and ends
-    // with it.
+    // A pausable coroutine (here logging every half second) holds while its component is disabled, also from its
+    // start, and ends with it.
     [Fact]
     public void PausableCoroutinesHoldWhileTheirComponentIsDisabled()
     {
@@ -422,8 +422,15 @@ public class LevelTests : GameTest
         try
         {
             PausableCoroutineTest test = null;
-            EngineLoop.Build(() => test = Scenes.New("Test", null, typeof(PausableCoroutineTest)).GetComponent<PausableCoroutineTest>());
+            EngineLoop.Build(() =>
+            {
+                test = Scenes.New("Test", null, typeof(PausableCoroutineTest)).GetComponent<PausableCoroutineTest>();
+                test.enabled = false;
+            });
             Func<int> logged = () => log.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Length;
+            EngineLoop.Step(120);
+            Assert.Equal(0, logged());
+            test.enabled = true;
             EngineLoop.Step(50);
             Assert.Equal(2, logged());
             test.enabled = false;

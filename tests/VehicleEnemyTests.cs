@@ -234,6 +234,8 @@ public class VehicleEnemyTests : CombatArena
         });
         var gunner = Player(0, Vector3.zero);
         var driver = Player(1, new Vector3(0, -1, 0), keyboard: false);
+        // Paused from the start, so the gun seat is taken before its Update has built the weapon.
+        Time.timeScale = 0;
         EngineLoop.Step(2);
         var drive = car.GetComponent<ControlSlot>();
         var gun = car.transform.Find("Gun Seat").GetComponent<ControlSlot>();
@@ -241,8 +243,9 @@ public class VehicleEnemyTests : CombatArena
         car.transform.Find("Back Seat").GetComponent<ControlSlot>().SendRequestForControlFrom(driver.gameObject);
         Assert.Same(driver.Avatar, driver.Controlling);
         drive.SendRequestForControlFrom(driver.gameObject);
-        Press("e");
+        gun.SendRequestForControlFrom(gunner.gameObject);
         Assert.Same(gun, gunner.Controlling);
+        Time.timeScale = 1;
         var model = gun.transform.Find("Gun Seat Model");
         Assert.True(model.gameObject.activeSelf);
         Assert.Equal((Color32)new Color(1, 0, 0), model.GetComponent<CharacterColor>().bodyColor);

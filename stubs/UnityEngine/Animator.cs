@@ -1,5 +1,6 @@
 // Stand-in for the engine's Animator: parameters by hash, state infos and the root motion (deltaPosition) that the
-// host sets, and the look-at target scripts set. Each frame's animation step sends OnAnimatorMove and OnAnimatorIK to its object.
+// host sets, and the look-at target scripts set in OnAnimatorIK (elsewhere it is ignored, as the engine does). Each frame's
+// animation step sends OnAnimatorMove and OnAnimatorIK to its object.
 using System.Collections.Generic;
 using System.Text;
 
@@ -10,6 +11,7 @@ namespace UnityEngine
         Dictionary<int, float> floats = new Dictionary<int, float>();
         Dictionary<int, bool> bools = new Dictionary<int, bool>();
         Dictionary<int, AnimatorStateInfo> currentStates = new Dictionary<int, AnimatorStateInfo>();
+        bool inIKPass;
 
         // The root motion of the current frame; set by the host.
         public Vector3 deltaPosition { get; set; }
@@ -100,12 +102,14 @@ namespace UnityEngine
 
         public void SetLookAtPosition(Vector3 lookAtPosition)
         {
-            this.lookAtPosition = lookAtPosition;
+            if (inIKPass)
+                this.lookAtPosition = lookAtPosition;
         }
 
         public void SetLookAtWeight(float weight)
         {
-            lookAtWeight = weight;
+            if (inIKPass)
+                lookAtWeight = weight;
         }
 
         // The animator starts afresh, also as a copy made by Instantiate.
@@ -121,7 +125,9 @@ namespace UnityEngine
         internal void Animate()
         {
             SendMessage("OnAnimatorMove", SendMessageOptions.DontRequireReceiver);
+            inIKPass = true;
             SendMessage("OnAnimatorIK", 0, SendMessageOptions.DontRequireReceiver);
+            inIKPass = false;
         }
     }
 }
