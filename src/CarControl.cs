@@ -213,9 +213,9 @@ public class CarControl : MonoBehaviour
 		body.angularVelocity += desiredBodyAngularVelocity * Time.deltaTime;
 
 		// Engine sounds.
-		float absDesiredClockwiseSpeedControl = Mathf.Clamp01(Mathf.Abs(desiredSpeedControl));
+		float absDesiredSpeedControl = Mathf.Clamp01(Mathf.Abs(desiredSpeedControl));
 		// Engine pitch runs from 0.48 at idle to 0.65 at full throttle.
-		engineSound.pitch = absDesiredClockwiseSpeedControl * 0.17f + 0.48f;
+		engineSound.pitch = absDesiredSpeedControl * 0.17f + 0.48f;
 
 		// Unset the layer if not too many other cars are nearby.
 		if(layerToSet != null)
@@ -235,8 +235,8 @@ public class CarControl : MonoBehaviour
 
 				Vector2 position = car.transform.position;
 				// Squared distances are compared with 10 squared to avoid a square root.
-				float distance = (position - ourPosition).sqrMagnitude;
-				if(distance < tooCloseDistance * tooCloseDistance)
+				float sqrDistance = (position - ourPosition).sqrMagnitude;
+				if(sqrDistance < tooCloseDistance * tooCloseDistance)
 				{
 					tooManyNearbyCars = true;
 					break;

@@ -60,11 +60,11 @@ public struct CharacterColors {
         w.Write(c.HasValue);
         if (!c.HasValue)
             return;
-        Color c1 = c.Value;
-        w.Write(c1.r);
-        w.Write(c1.g);
-        w.Write(c1.b);
-        w.Write(c1.a);
+        Color color = c.Value;
+        w.Write(color.r);
+        w.Write(color.g);
+        w.Write(color.b);
+        w.Write(color.a);
     }
 
     private static Color? DeserializeColorOrNull(BinaryReader r) {

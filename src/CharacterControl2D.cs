@@ -598,8 +598,8 @@ public class CharacterControl2D : MonoBehaviour
             string weaponName = input.SelectedWeapon;
             if (weaponName != null)
             {
-                var weaponPivot2 = WeaponPivot;
-                if (weaponPivot2 != null && weaponPivot2.name != weaponName)
+                var currentWeaponPivot = WeaponPivot;
+                if (currentWeaponPivot != null && currentWeaponPivot.name != weaponName)
                 {
                     for (int i = 0, n = weaponNames.Count; i < n; i++)
                     {

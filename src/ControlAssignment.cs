@@ -337,18 +337,18 @@ public class ControlAssignment : MonoBehaviour {
 		Destroy(prototypeButtonObject);
 
 		// Left & right column labels
-		Vector3 labelTransform = prototypeAssignedElsewhereLabel.transform.localPosition;
+		Vector3 labelPosition = prototypeAssignedElsewhereLabel.transform.localPosition;
 		Transform labelPanel = prototypeAssignedElsewhereLabel.transform.parent;
 		int columnCount = playerHeadings.Length;
 		assignedElsewhereLabels = new GameObject[columnCount];
 		for (int columnIndex = 0; columnIndex < columnCount; columnIndex++) {
 			// Each label copies the prototype's position but takes the x of its column heading, so
 			// it sits under that heading.
-			labelTransform.x = playerHeadings[columnIndex].transform.localPosition.x;
+			labelPosition.x = playerHeadings[columnIndex].transform.localPosition.x;
 			GameObject labelObject = Instantiate<GameObject>(prototypeAssignedElsewhereLabel);
 			Transform newLabelTransform = labelObject.transform;
 			newLabelTransform.parent = labelPanel;
-			newLabelTransform.localPosition = labelTransform;
+			newLabelTransform.localPosition = labelPosition;
 			labelObject.SetActive(false);
 			assignedElsewhereLabels[columnIndex] = labelObject;
 		}
@@ -530,9 +530,9 @@ public class ControlAssignment : MonoBehaviour {
 		// The extra fifth column, at index 4, stands for the deactivated inputs.
 		int columnCountIncludingDeactivatedInputs = allPlayerInputs.Length + 1;
 		for (int columnIndex = 0; columnIndex < columnCountIncludingDeactivatedInputs; columnIndex++) {
-			bool regenerateAllButtons = columnIndex == allPlayerInputs.Length;
-			bool columnIsForPlayerWhoJoinedOverNetwork = !regenerateAllButtons && PlayerSlotAssignments.SlotAssignedToAnotherClient(columnIndex);
-			List<LobbyInput> column = regenerateAllButtons ? deactivatedInputs : allPlayerInputs[columnIndex];
+			bool isDeactivatedInputsColumn = columnIndex == allPlayerInputs.Length;
+			bool columnIsForPlayerWhoJoinedOverNetwork = !isDeactivatedInputsColumn && PlayerSlotAssignments.SlotAssignedToAnotherClient(columnIndex);
+			List<LobbyInput> column = isDeactivatedInputsColumn ? deactivatedInputs : allPlayerInputs[columnIndex];
 			if (columnIsForPlayerWhoJoinedOverNetwork) {
 				continue;
 			}
@@ -540,12 +540,12 @@ public class ControlAssignment : MonoBehaviour {
 				LobbyInput input = column[rowIndex];
 				Draggable button = inputButtons[input];
 				shouldBeActive.Add(button);
-				SmoothDampTowards velocity = button.GetComponent<SmoothDampTowards>();
+				SmoothDampTowards smoothDamp = button.GetComponent<SmoothDampTowards>();
 				// While a button is dragged or just dropped, smoothing is turned off and the
 				// nearest heading by x becomes the drop target. Remote-owned columns are never
 				// targets.
 				if (button.IsBeingDragged || button.WasDroppedThisFrame) {
-					velocity.enabled = false;
+					smoothDamp.enabled = false;
 					float buttonX = button.transform.position.x;
 					int dragTargetColumn = -1;
 					float dragTargetDistance = float.PositiveInfinity;
@@ -581,7 +581,7 @@ public class ControlAssignment : MonoBehaviour {
 					}
 				} else {
 					Transform t = button.transform;
-					Vector2 buttonPosition = regenerateAllButtons ? DeactivatedButtonPosition(rowIndex) : ActivatedButtonPosition(columnIndex, rowIndex);
+					Vector2 buttonPosition = isDeactivatedInputsColumn ? DeactivatedButtonPosition(rowIndex) : ActivatedButtonPosition(columnIndex, rowIndex);
 					Vector3 targetPosition = new Vector3(buttonPosition.x, buttonPosition.y, t.localPosition.z);
 					GameObject inputButtonObject = button.gameObject;
 					if (!inputButtonObject.activeSelf) {
@@ -589,8 +589,8 @@ public class ControlAssignment : MonoBehaviour {
 						// slides up into place.
 						t.localPosition = new Vector3(targetPosition.x, offBottomOfScreen.localPosition.y, targetPosition.z);
 					}
-					velocity.enabled = true;
-					velocity.Target = targetPosition;
+					smoothDamp.enabled = true;
+					smoothDamp.Target = targetPosition;
 				}
 				button.Text = input.Label;
 			}
@@ -641,7 +641,7 @@ public class ControlAssignment : MonoBehaviour {
 	/// </summary>
 	public static GameObject GetApplicableInstructions(IEnumerable<LobbyInput> inputs, GameObject leftAndRight, GameObject dragAndDrop, GameObject both) {
 		bool areKeyboardOrMouseOrXboxGamepadPlayers = false;
-		bool areBluetoothOrOUYAGamepadsPlayers = false;
+		bool areTouchOrKeyboardPlayers = false;
 		foreach (LobbyInput input in inputs) {
 			LobbyInput.Processor processor = input.CurrentProcessor;
 			bool isKeyboard = processor is KeyboardAndMouseProcessor;
@@ -649,16 +649,16 @@ public class ControlAssignment : MonoBehaviour {
 				areKeyboardOrMouseOrXboxGamepadPlayers = true;
 			}
 			if (processor is TouchProcessor || isKeyboard) {
-				areBluetoothOrOUYAGamepadsPlayers = true;
+				areTouchOrKeyboardPlayers = true;
 			}
 		}
-		if (areKeyboardOrMouseOrXboxGamepadPlayers && areBluetoothOrOUYAGamepadsPlayers) {
+		if (areKeyboardOrMouseOrXboxGamepadPlayers && areTouchOrKeyboardPlayers) {
 			return both;
 		}
 		if (areKeyboardOrMouseOrXboxGamepadPlayers) {
 			return leftAndRight;
 		}
-		if (areBluetoothOrOUYAGamepadsPlayers) {
+		if (areTouchOrKeyboardPlayers) {
 			return dragAndDrop;
 		}
 		return both;

@@ -469,12 +469,12 @@ public class CustomizeColor : MonoBehaviour
             if (!assignedToAnotherClient)
             {
                 // Write it to the color assignments!
-                var colorIndex = ControlAssignment.GetPlayerColors(i);
+                var playerColors = ControlAssignment.GetPlayerColors(i);
                 // Index -1 stores a null colour, i.e. no explicit choice for this part.
                 var color = selectedColorIndex == -1 ? (Color?)null : colors[selectedColorIndex];
-                SetTypeColor(ref colorIndex, color);
+                SetTypeColor(ref playerColors, color);
 
-                LocalPlayerColorAssignments.SetColors(ControlAssignment.GetLocalPlayerID(i), colorIndex);
+                LocalPlayerColorAssignments.SetColors(ControlAssignment.GetLocalPlayerID(i), playerColors);
             }
         }
 

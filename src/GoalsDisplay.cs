@@ -25,7 +25,7 @@ public class GoalsDisplay : MonoBehaviour
 
         goalNameTransforms = new Transform[categoryGoals.Count()];
 
-        var backgroundTransform = startPosition.localPosition;
+        var rowPosition = startPosition.localPosition;
         var rowParent = transform.parent;
 
         int i = 0;
@@ -35,7 +35,7 @@ public class GoalsDisplay : MonoBehaviour
             instance.SetActive(true);
             var instanceTransform = instance.transform;
             instanceTransform.parent = rowParent;
-            instanceTransform.localPosition = backgroundTransform;
+            instanceTransform.localPosition = rowPosition;
 
             var nameTransform = instanceTransform.Find("Name");
             goalNameTransforms[i] = nameTransform;
@@ -55,7 +55,7 @@ public class GoalsDisplay : MonoBehaviour
                 (nameLabel.scale.y + formattedLineCount * descriptionLabel.scale.y) * 3.25f
                 + 0.3f;
 
-            backgroundTransform.y -= rowHeight;
+            rowPosition.y -= rowHeight;
 
             i++;
         }

@@ -63,12 +63,12 @@ public class GroundTexturizer : MonoBehaviour {
                         // so two pieces fit.
                         if (Mathf.Abs(countX - countY) > .1f) continue;
                     }
-                    int count2 = Mathf.RoundToInt(countX);
+                    int repetitionCount = Mathf.RoundToInt(countX);
                     // Only edges close to a whole number of repetitions get decorated.
-                    if (Mathf.Abs(countX - count2) > .1f) continue;
+                    if (Mathf.Abs(countX - repetitionCount) > .1f) continue;
                     // Fewest repetitions wins, so the longest fitting piece is preferred.
-                    if (count2 < bestCount) {
-                        bestCount = count2;
+                    if (repetitionCount < bestCount) {
+                        bestCount = repetitionCount;
                         bestMatch = definition;
                     }
                 }
@@ -77,13 +77,13 @@ public class GroundTexturizer : MonoBehaviour {
 
                 PieceDefinition match = bestMatch.Value;
                 PiecePlacementSpec[] specs = match.specs;
-                Vector2 line2 = match.line;
+                Vector2 matchLine = match.line;
                 for (int repetition = 0; repetition < bestCount; repetition++) {
                     PiecePlacementSpec spec = specs[random.Next(specs.Length)];
                     GameObject piece = spec.prefab;
-                    Vector3 position = Utility.NewVector3(ptA + line2 * repetition, piece.transform.localPosition.z);
+                    Vector3 position = Utility.NewVector3(ptA + matchLine * repetition, piece.transform.localPosition.z);
                     // A centered piece is moved by half of one piece.
-                    if (spec.centered) position += Utility.NewVector3(line2 / 2, 0);
+                    if (spec.centered) position += Utility.NewVector3(matchLine / 2, 0);
                     GameObject instance = (GameObject)Instantiate(piece, position, Quaternion.identity);
                     instance.transform.SetParent(parent, false);
                     instance.isStatic = true;

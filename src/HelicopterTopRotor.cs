@@ -28,15 +28,15 @@ public class HelicopterTopRotor : MonoBehaviour
     void Update()
     {
         const float deg2rad = Mathf.Deg2Rad;
-        var lastTransform = transform;
-        var pos = lastTransform.position;
+        var myTransform = transform;
+        var pos = myTransform.position;
         angle += angularVelocity * deg2rad * Time.deltaTime;
         float angle0 = angle;
         float viewZ = camera.WorldToViewportPoint(pos).z;
         for (int i = 0; i < 4; i++)
         {
-            var bladeEulerAngle = radius * new Vector3(Mathf.Cos(angle0), 0, Mathf.Sin(angle0));
-            var bladePos = lastTransform.TransformPoint(bladeEulerAngle);
+            var bladeLocalPos = radius * new Vector3(Mathf.Cos(angle0), 0, Mathf.Sin(angle0));
+            var bladePos = myTransform.TransformPoint(bladeLocalPos);
             var bladePushPos = camera.WorldToViewportPoint(bladePos);
             // Re-project the blade tip onto the hub's viewport depth so each blade is drawn flat
             // at the body's distance, keeping only its screen offset.
@@ -45,7 +45,7 @@ public class HelicopterTopRotor : MonoBehaviour
 
             // Blades with negative local z (angle between pi and 2pi) go to the front layer; the
             // rest go behind.
-            bool foreground = bladeEulerAngle.z < 0;
+            bool foreground = bladeLocalPos.z < 0;
             float z = foreground ? foregroundBladesZ : backgroundBladesZ;
             (foreground ? foregroundLR : backgroundLR).AddLineWithShadow(
                 new Vector3(0, 0, z),

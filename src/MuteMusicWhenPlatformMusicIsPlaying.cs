@@ -5,11 +5,11 @@ public class MuteMusicWhenPlatformMusicIsPlaying : MonoBehaviour
 {
     void Update()
     {
-        bool shouldPlay = MasterAudio.PlaylistsMuted;
+        bool shouldMute = MasterAudio.PlaylistsMuted;
 
-        if (MasterAudio.PlaylistsMuted != shouldPlay)
+        if (MasterAudio.PlaylistsMuted != shouldMute)
         {
-            MasterAudio.PlaylistsMuted = shouldPlay;
+            MasterAudio.PlaylistsMuted = shouldMute;
         }
     }
 }

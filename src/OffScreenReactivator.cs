@@ -139,8 +139,8 @@ public class OffScreenReactivator : MonoBehaviour {
         };
         var clientCount = clientCameraBounds.Count;
         for (var i = 0; i < clientCount; ++i) {
-            var nameAndBounds = clientCameraBounds[i];
-            if (nameAndBounds.client == client) {
+            var clientAndBounds = clientCameraBounds[i];
+            if (clientAndBounds.client == client) {
                 clientCameraBounds[i] = toAdd;
                 return;
             }

@@ -73,12 +73,12 @@ public class PlayerSpawner : MonoBehaviour
         else
         {
             Color body = (Color)playerColors.Body;
-            Color colors = (Color)playerColors.Helmet;
-            Color accessory = (Color)playerColors.Face;
+            Color helmet = (Color)playerColors.Helmet;
+            Color face = (Color)playerColors.Face;
 
             // Buffered, so clients that join later also receive the player's details; colours are
             // sent as separate floats.
-            go.GetComponent<NetworkView>().RPC("SetPlayerDetails", RPCMode.AllBuffered, playerIndex, team, body.r, body.g, body.b, colors.r, colors.g, colors.b, accessory.r, accessory.g, accessory.b);
+            go.GetComponent<NetworkView>().RPC("SetPlayerDetails", RPCMode.AllBuffered, playerIndex, team, body.r, body.g, body.b, helmet.r, helmet.g, helmet.b, face.r, face.g, face.b);
         }
 
         // Each RoleInput<T> on the player gets every processor under the permanent system that
