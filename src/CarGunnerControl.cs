@@ -16,10 +16,9 @@ public class CarGunnerControl : MonoBehaviour, ControlSlot.EligibilityChecker
 
 	void Awake()
 	{
-		var thisTransform = transform;
 		GetComponent<ControlSlot>().AddEligibilityChecker(this);
 		// The driver's slot sits on the root of the hierarchy.
-		driverControlSlot = thisTransform.root.GetComponent<ControlSlot>();
+		driverControlSlot = transform.root.GetComponent<ControlSlot>();
 
 		gunner = GetComponent<VehicleOccupant>();
 	}

@@ -9,7 +9,7 @@ public class CharacterColorSetter : MonoBehaviour {
     /// them.
     /// </summary>
     private void Awake() {
-        CharacterColor characterColor = base.transform.root.GetComponent<CharacterColor>();
+        CharacterColor characterColor = transform.root.GetComponent<CharacterColor>();
         characterColor.bodyColor = bodyColor;
         characterColor.helmetColor = helmetColor;
         characterColor.faceColor = CharacterColors.RandomFaceColor();

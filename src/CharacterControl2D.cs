@@ -424,11 +424,10 @@ public class CharacterControl2D : MonoBehaviour
             // Within 10 units the position is eased 10% toward the network target per step through
             // velocity; farther away it is placed there directly. Example: 2 units behind moves
             // 0.2 units, 10 units/s at dt 0.02.
-            if (((Vector2)position - target).sqrMagnitude <= 10 * 10)
+            if ((position - target).sqrMagnitude <= 10 * 10)
             {
                 var newPosition = position * 0.9f + target * 0.1f;
-                var newVelocity = newPosition - position;
-                networkAddedVelocity = newVelocity / dt;
+                networkAddedVelocity = (newPosition - position) / dt;
                 velocity += networkAddedVelocity;
             }
             else

@@ -9,10 +9,9 @@ public class Collider2DPermanentGizmos : MonoBehaviour
 	{
 		Gizmos.color = new Color32(0x6F, 0xB5, 0x6B, 0xFF);
 		
-		var t = transform;
 		// Draws in local space, so stored offsets, sizes and points apply directly with the
 		// transform's position, rotation and scale.
-		Gizmos.matrix = t.localToWorldMatrix;
+		Gizmos.matrix = transform.localToWorldMatrix;
 		
 		var circleColliders = GetComponents<CircleCollider2D>();
 		foreach (var collider in circleColliders)

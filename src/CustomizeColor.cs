@@ -164,7 +164,6 @@ public class CustomizeColor : MonoBehaviour
         var colors = ColorsForType();
         var colorCount = colors.Length;
 
-        const float sampleWidth = CustomizeColor.sampleWidth;
         // Works out to sampleWidth * (1 - colorCount/2); e.g. 15 body colours give 1.4 * (1 - 7.5)
         // = -9.1, and the default button sits one width further left at i = -1.
         samplesStartX = -(colorCount + 1 - 1) * sampleWidth / 2 + sampleWidth;

@@ -17,9 +17,8 @@ public class DisableCollisionsFromBelow : MonoBehaviour
         Vector3[] vertices = mesh.vertices;
         List<int> indices = new List<int>(mesh.triangles);
 
-        int index = indices.Count;
         // Walks backwards so RemoveRange does not shift the triangles still to be visited.
-        for (int i = index - 3; i >= 0; i -= 3)
+        for (int i = indices.Count - 3; i >= 0; i -= 3)
         {
             // Find the normal of the face.
             Vector3 v0 = t.TransformPoint(vertices[indices[i]]);

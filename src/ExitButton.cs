@@ -4,9 +4,8 @@ public class ExitButton : MonoBehaviour
 {
 	private void Start()
 	{
-        var shouldShow = true;
         // The button is shown only on Android TV; elsewhere it is hidden.
-        shouldShow = Utility.IsAndroidTV;
+        var shouldShow = Utility.IsAndroidTV;
 
         if (shouldShow)
         {

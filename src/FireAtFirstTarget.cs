@@ -91,7 +91,7 @@ public class FireAtFirstTarget : SubsumableBehavior<FireAtFirstTarget>, OwnerOnl
     }
     Vector3 delta = maybeTarget.Value.position - transform.position;
     // Propelled projectiles are treated as unaffected by gravity and aimed straight at the target.
-    float gravityScale = projectilePrefab.GetComponent<Projectile>().propelled
+    float gravityScale = projectilePrefab.propelled
         ? 0
         : projectilePrefab.GetComponent<Rigidbody2D>().gravityScale;
     if (gravityScale == 0) { // Simplified algorithm for no gravity.

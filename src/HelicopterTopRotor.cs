@@ -27,10 +27,9 @@ public class HelicopterTopRotor : MonoBehaviour
 
     void Update()
     {
-        const float deg2rad = Mathf.Deg2Rad;
         var myTransform = transform;
         var pos = myTransform.position;
-        angle += angularVelocity * deg2rad * Time.deltaTime;
+        angle += angularVelocity * Mathf.Deg2Rad * Time.deltaTime;
         float angle0 = angle;
         float viewZ = camera.WorldToViewportPoint(pos).z;
         for (int i = 0; i < 4; i++)

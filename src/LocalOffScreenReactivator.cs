@@ -115,8 +115,7 @@ public class LocalOffScreenReactivator : MonoBehaviour
 
             if (IsOnScreen(o.transform.position, o.radius))
             {
-                GameObject gameObject = o.gameObject;
-                gameObject.SetActive(true);
+                o.gameObject.SetActive(true);
                 // The slot is set to null instead of removed, so indices stay valid while the loop
                 // runs.
                 objects[i] = null;

@@ -329,7 +329,6 @@ public class Player : MonoBehaviour {
                     MoveAvatarTo(destination);
                     avatar.gameObject.SetActive(true);
                 } else {
-                    var networkView = this.networkView;
                     networkView.RPC("MoveAvatarTo", RPCMode.Others, destination);
                     MoveAvatarTo(destination);
                     networkView.RPC("SetAvatarActive", RPCMode.Others, true);

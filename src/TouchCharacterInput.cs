@@ -108,7 +108,7 @@ public class TouchCharacterInput : RoleInputProcessor, CharacterInput.Processor,
 
         ControlSlot enterableVehicle = EnterableVehicle;
         // Both the null check and the text cache use the value read once into enterableVehicle.
-        bool canEnterVehicle = EnterableVehicle != null;
+        bool canEnterVehicle = enterableVehicle != null;
 
         enterVehicleButton.gameObject.SetActive(canEnterVehicle);
         // Text is rebuilt only when the vehicle changes, so no new string is made each frame.
