@@ -81,7 +81,7 @@ public class ControlSlot : MonoBehaviour
 				ownershipNV = controlNV;
 		}
 		if (networkViewIDChangeNV != null)
-			networkViewIDChangeNV.group = 2;
+			networkViewIDChangeNV.group = (int)NetworkUtility.Groups.NetworkViewIDChange;
 
 		UpdateControlRadius();
 	}

@@ -10,8 +10,8 @@ public class CycleDifficulty : MonoBehaviour
         GetComponent<Button>().Pressed += () =>
         {
             int dl = LobbyDifficulty.DifficultyLevel;
-            if (dl == 1)
-                dl = -1;
+            if (dl == Difficulty.Expert)
+                dl = Difficulty.Beginner;
             else
                 dl++;
             LobbyDifficulty.DifficultyLevel = dl;

@@ -92,8 +92,8 @@ public class GoalsDisplay : MonoBehaviour
 
             var levelCount = Goals.CampaignLevelCount;
             // One full circle split into 4 segments per campaign level, so each finished level
-            // adds a quarter-turn of 4 short segments.
-            var segmentAngleDelta = 2 * Mathf.PI / (levelCount * 4);
+            // adds 1 / levelCount of a turn in 4 short segments.
+            var segmentAngleDelta = 2 * Mathf.PI / (levelCount * goalLineSegmentCount);
             var playerColor = ControlAssignment.GetPlayerColors(player).BodyOrDefaultForPlayer(player);
 
             for (int i = 0; i < goalCount; i++)

@@ -40,7 +40,7 @@ public class NetworkPool : MonoBehaviour {
 			tf.rotation = rotation;
 		} else {
 			// A new instance is made only when this prefab's queue is empty.
-			g = NetworkUtility.Instantiate(prefab, position, rotation, 0);
+			g = NetworkUtility.Instantiate(prefab, position, rotation, (int)NetworkUtility.Groups.Default);
 		}
 		
 		// Activated before the broadcast so OnSpawned receivers run.

@@ -166,7 +166,7 @@ public class Player : MonoBehaviour {
         mine = NetworkUtility.Offline || networkView.isMine;
         if (mine) {
             var t = transform;
-            var avatarSlot = NetworkUtility.Instantiate(avatarPrefab, t.position, t.rotation, 0);
+            var avatarSlot = NetworkUtility.Instantiate(avatarPrefab, t.position, t.rotation, (int)NetworkUtility.Groups.Default);
             var avatarSlotComponent = avatarSlot.GetComponent<ControlSlot>();
             avatarSlotComponent.SendRequestForControlFrom(gameObject);
         }

@@ -47,7 +47,7 @@ public class PlayerSpawner : MonoBehaviour
         if (controlTypeEntries.Count == 0)
             return;
 
-        GameObject go = NetworkUtility.Instantiate(this.playerPrefab, this.transform.position, this.transform.rotation, group: 0);
+        GameObject go = NetworkUtility.Instantiate(this.playerPrefab, this.transform.position, this.transform.rotation, group: (int)NetworkUtility.Groups.Default);
 
         int team;
         switch (LevelLoader.Mode)

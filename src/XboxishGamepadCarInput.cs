@@ -12,7 +12,7 @@ public class XboxishGamepadCarInput : ControlTypes.XboxishGamepadProcessor, CarI
         // 0.
         DesiredSpeed = DeadzoneClampAndScale(gamepad.RT, 0.1f) - DeadzoneClampAndScale(gamepad.LT, 0.1f);
 
-        ClockwiseRotation = DeadzoneClampAndScale(gamepad.LeftStick.x, 0.2f);
+        ClockwiseRotation = DeadzoneClampAndScale(gamepad.LeftStick.x, XboxishGamepad.StickDeadzone);
 
         Exit = XboxishGamepadCharacterInput.EnterOrExitVehiclePressedThisFrame(gamepad);
     }

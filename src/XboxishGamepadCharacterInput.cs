@@ -40,7 +40,7 @@ public class XboxishGamepadCharacterInput : ControlTypes.XboxishGamepadProcessor
     public override void ProcessGamepadInput()
     {
         Vector2 leftStick = gamepad.LeftStick;
-        Movement = (Mathf.Abs(leftStick.x) < 0.2f) ? 0 : leftStick.x;
+        Movement = (Mathf.Abs(leftStick.x) < XboxishGamepad.StickDeadzone) ? 0 : leftStick.x;
         // Positive stick y means duck here. The aim code below also flips y, so this axis appears
         // to report down as positive.
         Duck = leftStick.y >= 0.4f;
@@ -103,7 +103,7 @@ public class XboxishGamepadCharacterInput : ControlTypes.XboxishGamepadProcessor
     {
         Vector2 rightStick = gamepad.RightStick;
         // Each axis has its own 0.2 deadzone. Inside it, the previous aim is kept.
-        if (Mathf.Abs(rightStick.x) > 0.2f || Mathf.Abs(rightStick.y) > 0.2f)
+        if (Mathf.Abs(rightStick.x) > XboxishGamepad.StickDeadzone || Mathf.Abs(rightStick.y) > XboxishGamepad.StickDeadzone)
             SetRelativeAim.Invoke(new Vector2(rightStick.x, -rightStick.y));
     }
 

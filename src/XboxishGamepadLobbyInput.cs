@@ -25,9 +25,9 @@ public class XboxishGamepadLobbyInput : XboxishGamepadProcessor, LobbyInput.Proc
 
         // Stick values under 0.2 in magnitude count as centred, so a resting stick never produces
         // a step.
-        if (Mathf.Abs(x) < 0.2f)
+        if (Mathf.Abs(x) < XboxishGamepad.StickDeadzone)
             x = 0;
-        if (Mathf.Abs(y) < 0.2f)
+        if (Mathf.Abs(y) < XboxishGamepad.StickDeadzone)
             y = 0;
 
         // Only the larger axis survives, so a diagonal push moves along one direction. On a tie x
