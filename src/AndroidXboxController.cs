@@ -56,24 +56,24 @@ public class AndroidXboxController : XboxishGamepad
         joystickIndex = index;
     }
 
-    public override Vector2 LeftStick { get { return new Vector2(GameInput.GetAxisRaw(leftStickHorizontal), GameInput.GetAxisRaw(leftStickVertical)); } }
-    public override Vector2 RightStick { get { return new Vector2(GameInput.GetAxisRaw(rightStickHorizontal), GameInput.GetAxisRaw(rightStickVertical)); } }
-    public override bool A { get { return GameInput.GetKey(buttonA); } }
-    public override bool B { get { return GameInput.GetKey(buttonB); } }
-    public override bool X { get { return GameInput.GetKey(buttonX); } }
-    public override bool Y { get { return GameInput.GetKey(buttonY); } }
-    public override bool Start { get { return GameInput.GetKey(buttonStart); } }
-    public override bool Back { get { return GameInput.GetKey(buttonBack); } }
-    public override bool LB { get { return GameInput.GetKey(buttonLB); } }
-    public override bool RB { get { return GameInput.GetKey(buttonRB); } }
-    public override float LT { get { return GameInput.GetAxisRaw(leftTrigger); } }
-    public override float RT { get { return GameInput.GetAxisRaw(rightTrigger); } }
-    public override bool DPadUp { get { return GameInput.GetAxisRaw(dPadVertical) < -dPadAxisThreshold; } }
-    public override bool DPadDown { get { return GameInput.GetAxisRaw(dPadVertical) > dPadAxisThreshold; } }
-    public override bool DPadLeft { get { return GameInput.GetAxisRaw(dPadHorizontal) < -dPadAxisThreshold; } }
-    public override bool DPadRight { get { return GameInput.GetAxisRaw(dPadHorizontal) > dPadAxisThreshold; } }
-    public override bool LeftStickClick { get { return GameInput.GetKey(buttonLeftStickClick); } }
-    public override bool RightStickClick { get { return GameInput.GetKey(buttonRightStickClick); } }
+    public override Vector2 LeftStick { get { return new Vector2(Input.GetAxisRaw(leftStickHorizontal), Input.GetAxisRaw(leftStickVertical)); } }
+    public override Vector2 RightStick { get { return new Vector2(Input.GetAxisRaw(rightStickHorizontal), Input.GetAxisRaw(rightStickVertical)); } }
+    public override bool A { get { return Input.GetKey(buttonA); } }
+    public override bool B { get { return Input.GetKey(buttonB); } }
+    public override bool X { get { return Input.GetKey(buttonX); } }
+    public override bool Y { get { return Input.GetKey(buttonY); } }
+    public override bool Start { get { return Input.GetKey(buttonStart); } }
+    public override bool Back { get { return Input.GetKey(buttonBack); } }
+    public override bool LB { get { return Input.GetKey(buttonLB); } }
+    public override bool RB { get { return Input.GetKey(buttonRB); } }
+    public override float LT { get { return Input.GetAxisRaw(leftTrigger); } }
+    public override float RT { get { return Input.GetAxisRaw(rightTrigger); } }
+    public override bool DPadUp { get { return Input.GetAxisRaw(dPadVertical) < -dPadAxisThreshold; } }
+    public override bool DPadDown { get { return Input.GetAxisRaw(dPadVertical) > dPadAxisThreshold; } }
+    public override bool DPadLeft { get { return Input.GetAxisRaw(dPadHorizontal) < -dPadAxisThreshold; } }
+    public override bool DPadRight { get { return Input.GetAxisRaw(dPadHorizontal) > dPadAxisThreshold; } }
+    public override bool LeftStickClick { get { return Input.GetKey(buttonLeftStickClick); } }
+    public override bool RightStickClick { get { return Input.GetKey(buttonRightStickClick); } }
 
     /// <summary>
     /// Available only on Android, when a joystick is connected at this slot and is not one of the
@@ -91,7 +91,7 @@ public class AndroidXboxController : XboxishGamepad
 
         string joystick = joysticks[joystickIndex];
 
-        return !string.IsNullOrEmpty(joystick) && !GameInput.IsJoystickPreconfigured(joystick);
+        return !string.IsNullOrEmpty(joystick) && !Input.IsJoystickPreconfigured(joystick);
     }
 
     public override string Name { get { return "Controller " + (joystickIndex+1); } }

@@ -64,30 +64,30 @@ public class PreconfiguredController : XboxishGamepad
         joystickIndex = index;
     }
 
-    public override Vector2 LeftStick { get { return new Vector2(GameInput.GetAxisRaw(leftStickHorizontal), GameInput.GetAxisRaw(leftStickVertical)); } }
-    public override Vector2 RightStick { get { return new Vector2(GameInput.GetAxisRaw(rightStickHorizontal), GameInput.GetAxisRaw(rightStickVertical)); } }
-    public override bool A { get { return GameInput.GetKey(buttonA); } }
-    public override bool B { get { return GameInput.GetKey(buttonB); } }
-    public override bool X { get { return GameInput.GetKey(buttonX); } }
-    public override bool Y { get { return GameInput.GetKey(buttonY); } }
-    public override bool Start { get { return GameInput.GetKey(buttonStart); } }
-    public override bool Back { get { return GameInput.GetKey(buttonBack); } }
-    public override bool LB { get { return GameInput.GetKey(buttonLB); } }
-    public override bool RB { get { return GameInput.GetKey(buttonRB); } }
-    public override float LT { get { return GameInput.GetAxisRaw(leftTrigger); } }
-    public override float RT { get { return GameInput.GetAxisRaw(rightTrigger); } }
+    public override Vector2 LeftStick { get { return new Vector2(Input.GetAxisRaw(leftStickHorizontal), Input.GetAxisRaw(leftStickVertical)); } }
+    public override Vector2 RightStick { get { return new Vector2(Input.GetAxisRaw(rightStickHorizontal), Input.GetAxisRaw(rightStickVertical)); } }
+    public override bool A { get { return Input.GetKey(buttonA); } }
+    public override bool B { get { return Input.GetKey(buttonB); } }
+    public override bool X { get { return Input.GetKey(buttonX); } }
+    public override bool Y { get { return Input.GetKey(buttonY); } }
+    public override bool Start { get { return Input.GetKey(buttonStart); } }
+    public override bool Back { get { return Input.GetKey(buttonBack); } }
+    public override bool LB { get { return Input.GetKey(buttonLB); } }
+    public override bool RB { get { return Input.GetKey(buttonRB); } }
+    public override float LT { get { return Input.GetAxisRaw(leftTrigger); } }
+    public override float RT { get { return Input.GetAxisRaw(rightTrigger); } }
     /// <summary>
     /// A negative vertical D-pad value means up, which matches the lobby input's stick convention.
     /// </summary>
-    public override bool DPadUp { get { return GameInput.GetAxisRaw(dPadVertical) < -dPadAxisThreshold; } }
-    public override bool DPadDown { get { return GameInput.GetAxisRaw(dPadVertical) > dPadAxisThreshold; } }
-    public override bool DPadLeft { get { return GameInput.GetAxisRaw(dPadHorizontal) < -dPadAxisThreshold; } }
-    public override bool DPadRight { get { return GameInput.GetAxisRaw(dPadHorizontal) > dPadAxisThreshold; } }
-    public override bool LeftStickClick { get { return GameInput.GetKey(buttonLeftStickClick); } }
-    public override bool RightStickClick { get { return GameInput.GetKey(buttonRightStickClick); } }
+    public override bool DPadUp { get { return Input.GetAxisRaw(dPadVertical) < -dPadAxisThreshold; } }
+    public override bool DPadDown { get { return Input.GetAxisRaw(dPadVertical) > dPadAxisThreshold; } }
+    public override bool DPadLeft { get { return Input.GetAxisRaw(dPadHorizontal) < -dPadAxisThreshold; } }
+    public override bool DPadRight { get { return Input.GetAxisRaw(dPadHorizontal) > dPadAxisThreshold; } }
+    public override bool LeftStickClick { get { return Input.GetKey(buttonLeftStickClick); } }
+    public override bool RightStickClick { get { return Input.GetKey(buttonRightStickClick); } }
 
     /// <summary>
-    /// Available only when a joystick exists at this slot and its name is one GameInput reports as
+    /// Available only when a joystick exists at this slot and its name is one the engine reports as
     /// preconfigured. This excludes the controllers handled by TattieBogleXboxController.
     /// </summary>
     public override bool IsAvailable()
@@ -98,7 +98,7 @@ public class PreconfiguredController : XboxishGamepad
         // plugged in.
         if (joystickIndex >= joysticks.Count)
             return false;
-        if (!GameInput.IsJoystickPreconfigured(joysticks[joystickIndex]))
+        if (!Input.IsJoystickPreconfigured(joysticks[joystickIndex]))
             return false;
 
         return true;

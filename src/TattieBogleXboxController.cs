@@ -69,23 +69,23 @@ public class TattieBogleXboxController : XboxishGamepad
         "Microsoft Xbox One Wired Controller",
     };
 
-    public override Vector2 LeftStick { get { return new Vector2(GameInput.GetAxisRaw(leftStickHorizontal), GameInput.GetAxisRaw(leftStickVertical)); } }
-    public override Vector2 RightStick { get { return new Vector2(GameInput.GetAxisRaw(rightStickHorizontal), GameInput.GetAxisRaw(rightStickVertical)); } }
-    public override bool A { get { return GameInput.GetKey(buttonA); } }
-    public override bool B { get { return GameInput.GetKey(buttonB); } }
-    public override bool X { get { return GameInput.GetKey(buttonX); } }
-    public override bool Y { get { return GameInput.GetKey(buttonY); } }
-    public override bool Start { get { return GameInput.GetKey(buttonStart); } }
-    public override bool Back { get { return GameInput.GetKey(buttonBack); } }
-    public override bool LB { get { return GameInput.GetKey(buttonLB); } }
-    public override bool RB { get { return GameInput.GetKey(buttonRB); } }
+    public override Vector2 LeftStick { get { return new Vector2(Input.GetAxisRaw(leftStickHorizontal), Input.GetAxisRaw(leftStickVertical)); } }
+    public override Vector2 RightStick { get { return new Vector2(Input.GetAxisRaw(rightStickHorizontal), Input.GetAxisRaw(rightStickVertical)); } }
+    public override bool A { get { return Input.GetKey(buttonA); } }
+    public override bool B { get { return Input.GetKey(buttonB); } }
+    public override bool X { get { return Input.GetKey(buttonX); } }
+    public override bool Y { get { return Input.GetKey(buttonY); } }
+    public override bool Start { get { return Input.GetKey(buttonStart); } }
+    public override bool Back { get { return Input.GetKey(buttonBack); } }
+    public override bool LB { get { return Input.GetKey(buttonLB); } }
+    public override bool RB { get { return Input.GetKey(buttonRB); } }
     public override float LT
     {
         get
         {
             // The raw axis runs from -1 to 1 and is remapped to 0 to 1. For example, -1 gives 0,
             // 0.2 gives 0.6 and 1 gives 1.
-            float raw = GameInput.GetAxisRaw(leftTrigger);
+            float raw = Input.GetAxisRaw(leftTrigger);
             // A raw reading of exactly 0 is ignored and the last value is kept, because a centred
             // 0 would otherwise map to a half-pressed 0.5. Before the first nonzero reading this
             // returns 0.
@@ -98,18 +98,18 @@ public class TattieBogleXboxController : XboxishGamepad
     {
         get
         {
-            float raw = GameInput.GetAxisRaw(rightTrigger);
+            float raw = Input.GetAxisRaw(rightTrigger);
             if (raw != 0)
                 lastRightTrigger = raw * 0.5f + 0.5f;
             return lastRightTrigger;
         }
     }
-    public override bool DPadUp { get { return GameInput.GetKey(buttonDPadUp); } }
-    public override bool DPadDown { get { return GameInput.GetKey(buttonDPadDown); } }
-    public override bool DPadLeft { get { return GameInput.GetKey(buttonDPadLeft); } }
-    public override bool DPadRight { get { return GameInput.GetKey(buttonDPadRight); } }
-    public override bool LeftStickClick { get { return GameInput.GetKey(buttonLeftStickClick); } }
-    public override bool RightStickClick { get { return GameInput.GetKey(buttonRightStickClick); } }
+    public override bool DPadUp { get { return Input.GetKey(buttonDPadUp); } }
+    public override bool DPadDown { get { return Input.GetKey(buttonDPadDown); } }
+    public override bool DPadLeft { get { return Input.GetKey(buttonDPadLeft); } }
+    public override bool DPadRight { get { return Input.GetKey(buttonDPadRight); } }
+    public override bool LeftStickClick { get { return Input.GetKey(buttonLeftStickClick); } }
+    public override bool RightStickClick { get { return Input.GetKey(buttonRightStickClick); } }
 
     public override bool IsAvailable()
     {
@@ -121,7 +121,7 @@ public class TattieBogleXboxController : XboxishGamepad
         string joystick = joysticks[joystickIndex];
 
         // Ignore preconfigured controllers
-        if (GameInput.IsJoystickPreconfigured(joystick))
+        if (Input.IsJoystickPreconfigured(joystick))
             return false;
 
         return System.Array.IndexOf(validXbox360JoystickNames, joystick) != -1 || System.Array.IndexOf(validXboxOneJoystickNames, joystick) != -1;

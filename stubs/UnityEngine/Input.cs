@@ -137,5 +137,12 @@ namespace UnityEngine
         {
             return joystickNames;
         }
+
+        // The stand-in knows no joystick models, so none is preconfigured.
+        public static bool IsJoystickPreconfigured(string name)
+        {
+            // Always false here, whatever the name.
+            return false;
+        }
     }
 }
